@@ -5,14 +5,14 @@ namespace AlroNex.Constant
         /// <summary>
         /// 本地接口前缀
         /// </summary>
-        public static string API_HEADER_LOCAL = "http://192.168.0.202:88/pptapi/";
-        public static string AVATAR_API_LOCAL = "http://192.168.0.202:88/base/user/avatar?userid=";
+        public static string API_HEADER_LOCAL = (System.Environment.GetEnvironmentVariable("ALRONEX_SERVER") ?? "http://192.168.0.202:88/") + "pptapi/";
+        public static string AVATAR_API_LOCAL = (System.Environment.GetEnvironmentVariable("ALRONEX_SERVER") ?? "http://192.168.0.202:88/") + "base/user/avatar?userid=";
 
         /// <summary>
         /// 线上接口地址
         /// </summary>
-        public static string API_HEADER = "http://edu.portal.example/pptapi/";
-        public static string AVATAR_API = "http://edu.portal.example/base/user/avatar?userid=";
+        public static string API_HEADER = (System.Environment.GetEnvironmentVariable("ALRONEX_SERVER") ?? "http://edu.portal.example/") + "pptapi/";
+        public static string AVATAR_API = (System.Environment.GetEnvironmentVariable("ALRONEX_SERVER") ?? "http://edu.portal.example/") + "base/user/avatar?userid=";
 
         /// <summary>
         /// 链接官网

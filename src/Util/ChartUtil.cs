@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using Visifire.Charts;
-using Visifire.Commons;
 using System.Net.Http;
 using AlroNex.Adapter;
 

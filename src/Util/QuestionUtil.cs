@@ -3,7 +3,7 @@ using Newtonsoft.Json.Linq;
 using AlroNex.Adapter;
 using AlroNex.Constant;
 using AlroNex.Controls.Prepare;
-using AlroNex.Data.XmlQuestion;
+using static AlroNex.Data.XmlQuestion;
 using AlroNex.Windows.Alert;
 using AlroNex.Windows.Prepare;
 using System;

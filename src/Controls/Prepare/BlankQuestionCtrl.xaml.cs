@@ -4,7 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Media.Imaging;
 using AlroNex.Util;
 using AlroNex.Data;
-using AlroNex.Data.XmlQuestion;
+using static AlroNex.Data.XmlQuestion;
 using System.Windows.Documents;
 using MessageBox = System.Windows.Forms.MessageBox;
 using OpenFileDialog = System.Windows.Forms.OpenFileDialog;

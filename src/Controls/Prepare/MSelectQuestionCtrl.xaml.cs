@@ -7,7 +7,8 @@ using System.Windows.Documents;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using AlroNex.Adapter;
-using AlroNex.Data.XmlQuestion;
+using AlroNex.Data;
+using static AlroNex.Data.XmlQuestion;
 using AlroNex.Util;
 using AlroNex.Windows.Alert;
 using AlroNex.Windows.Prepare;
@@ -292,7 +293,7 @@ namespace AlroNex.Controls.Prepare
                         // -32768..32767. The catch below reports both cases as a format error.
                         if(Convert.ToInt16(this.AnswerTimeLimit.Text)<0)
                         {
-                            MessageWindow msgWin = new MessageWindow(AlroNex.Data.Value.MessageState.WARN_STATE, "答题限时不能小于0！");
+                            MessageWindow msgWin = new MessageWindow(2, "答题限时不能小于0！");
                             this.AnswerTimeLimit.Text = mselectquestion.AnswerTimeLimit.ToString();
                             msgWin.Show();
                             return;
@@ -304,7 +305,7 @@ namespace AlroNex.Controls.Prepare
                     }
                     catch
                     {
-                        MessageWindow msgWin = new MessageWindow(AlroNex.Data.Value.MessageState.ERROR_STATE, "答题限时输入格式错误！");
+                        MessageWindow msgWin = new MessageWindow(3, "答题限时输入格式错误！");
                         this.AnswerTimeLimit.Text = mselectquestion.AnswerTimeLimit.ToString();
                         msgWin.Show();
                         return;
@@ -314,14 +315,14 @@ namespace AlroNex.Controls.Prepare
                 {
                     if (AlroNex.Util.StringUtil.IsBlank(this.Score.Text))
                     {
-                        MessageWindow msgWin = new MessageWindow(AlroNex.Data.Value.MessageState.WARN_STATE, "分值不能为空！");
+                        MessageWindow msgWin = new MessageWindow(2, "分值不能为空！");
                         this.Score.Text = mselectquestion.Score.ToString();
                         msgWin.Show();
                         return;
                     }
                     else if ((Convert.ToInt16(this.Score.Text) > 100 || Convert.ToInt16(this.Score.Text) <= 0))
                     {
-                        MessageWindow msgWin = new MessageWindow(AlroNex.Data.Value.MessageState.WARN_STATE, "分值不能大于100小于等于0！");
+                        MessageWindow msgWin = new MessageWindow(2, "分值不能大于100小于等于0！");
                         this.Score.Text = mselectquestion.Score.ToString();
                         msgWin.Show();
                         return;
@@ -333,7 +334,7 @@ namespace AlroNex.Controls.Prepare
                 }
                 catch
                 {
-                    MessageWindow msgWin = new MessageWindow(AlroNex.Data.Value.MessageState.ERROR_STATE, "分值输入格式错误！");
+                    MessageWindow msgWin = new MessageWindow(3, "分值输入格式错误！");
                     this.Score.Text = mselectquestion.Score.ToString();
                     msgWin.Show();
                     return;
@@ -345,7 +346,7 @@ namespace AlroNex.Controls.Prepare
                     {
                         if (Convert.ToInt16(this.MinAnswerTime.Text) < 0)
                         {
-                            MessageWindow msgWin = new MessageWindow(AlroNex.Data.Value.MessageState.WARN_STATE, "最少答题时间不能小于0！");
+                            MessageWindow msgWin = new MessageWindow(2, "最少答题时间不能小于0！");
                             this.MinAnswerTime.Text = mselectquestion.MinAnswerTime.ToString();
                             msgWin.Show();
                             return;
@@ -357,7 +358,7 @@ namespace AlroNex.Controls.Prepare
                     }
                     catch
                     {
-                        MessageWindow msgWin = new MessageWindow(AlroNex.Data.Value.MessageState.ERROR_STATE, "最少答题时间输入格式错误！");
+                        MessageWindow msgWin = new MessageWindow(3, "最少答题时间输入格式错误！");
                         this.MinAnswerTime.Text = mselectquestion.MinAnswerTime.ToString();
                         msgWin.Show();
                         return;
@@ -367,7 +368,7 @@ namespace AlroNex.Controls.Prepare
                 string rtbcontent = QuestionUtil.GetRichTextBoxContent(this.ContentBox);
                 if (StringUtil.IsBlank(rtbcontent))
                 {
-                    MessageWindow msgWin = new MessageWindow(AlroNex.Data.Value.MessageState.ERROR_STATE, "题干不能为空");
+                    MessageWindow msgWin = new MessageWindow(3, "题干不能为空");
                     msgWin.Show();
                     return;
                 }
@@ -400,7 +401,7 @@ namespace AlroNex.Controls.Prepare
                     }
                     if (StringUtil.IsBlank(option.option.optioncontent))
                     {
-                        MessageWindow msgWin = new MessageWindow(AlroNex.Data.Value.MessageState.ERROR_STATE, "答案" + option.option.optionindex + "没有答案内容");
+                        MessageWindow msgWin = new MessageWindow(3, "答案" + option.option.optionindex + "没有答案内容");
                         msgWin.Show();
                         return;
                     }
@@ -409,7 +410,7 @@ namespace AlroNex.Controls.Prepare
 
                 if (rightanswerlist.Count == 0)
                 {
-                    MessageWindow msgWin = new MessageWindow(AlroNex.Data.Value.MessageState.ERROR_STATE, "必须有至少一个正确答案");
+                    MessageWindow msgWin = new MessageWindow(3, "必须有至少一个正确答案");
                     msgWin.Show();
                     return;
                 }
@@ -614,7 +615,7 @@ namespace AlroNex.Controls.Prepare
             int optioncount = this.options.Count();
             if (optioncount >= optionindexarr.Count())
             {
-                MessageWindow msgWin = new MessageWindow(AlroNex.Data.Value.MessageState.ERROR_STATE, "选项数已达上限");
+                MessageWindow msgWin = new MessageWindow(3, "选项数已达上限");
                 msgWin.Show();
                 return;
             }

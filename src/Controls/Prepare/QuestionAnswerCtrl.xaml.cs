@@ -8,7 +8,6 @@ using System.Windows.Forms;
 using AlroNex.Windows.Prepare;
 using AlroNex.Data;
 using AlroNex.Util;
-using AlroNex.Properties;
 
 namespace AlroNex.Controls.Prepare
 {

@@ -9,7 +9,6 @@ using System.Windows.Forms;
 using AlroNex.Windows.Prepare;
 using AlroNex.Data;
 using AlroNex.Util;
-using AlroNex.Properties;
 
 using AlroNex.Adapter;
 using AlroNex.Windows.Alert;

@@ -78,7 +78,7 @@ namespace AlroNex.Controls.Prepare
                 }
                 if (option.optionindex == "A")
                 {
-                    this.UpOrderButton.IsEnabled = true;
+                    this.UpOrderButton.IsEnabled = false;
                 }
                 this.parentctrl = parentctrl;		
 			    isInit= true;

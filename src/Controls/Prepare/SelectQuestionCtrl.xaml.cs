@@ -11,7 +11,8 @@ using System.Windows.Forms;
 using System.Windows.Media;
 using Application = Microsoft.Office.Interop.PowerPoint.Application;
 using Newtonsoft.Json.Linq;
-using AlroNex.Data.XmlQuestion;
+using AlroNex.Data;
+using static AlroNex.Data.XmlQuestion;
 using AlroNex.Util;
 using AlroNex.Windows.Alert;
 

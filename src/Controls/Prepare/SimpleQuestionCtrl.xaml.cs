@@ -6,8 +6,6 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using AlroNex.Adapter;
 using AlroNex.Data;
-using AlroNex.Data.Entity;
-using AlroNex.Data.HTTP;
 using static AlroNex.Data.XmlQuestion;
 using AlroNex.Util;
 using AlroNex.Windows.Alert;
@@ -198,7 +196,7 @@ namespace AlroNex.Controls.Prepare
         {
             try
             {
-                simpleQuestion.QuestionType = QuestionType.IMAGETEXT_QUESTION;
+                simpleQuestion.QuestionType = 4;
                 // Binds the question to the slide that is current when the teacher commits, not
                 // when the dialog opened.
                 simpleQuestion.PPTSlideId = Globals.ThisAddIn.pptslideid;

@@ -1,6 +1,5 @@
 namespace AlroNex.Controls.Teaching
 {
-    using Microsoft.Office.Tools.Ribbon;
     using System;
     using System.Windows;
     using System.Windows.Controls;

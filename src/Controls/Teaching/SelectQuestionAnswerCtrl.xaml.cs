@@ -6,7 +6,7 @@ using AlroNex.Adapter;
 using AlroNex.Entity;
 using AlroNex.Util;
 using AlroNex.Windows.Teaching;
-using AlroNex.Data.XmlQuestion;
+using static AlroNex.Data.XmlQuestion;
 using Panuon.UI;
 
 namespace AlroNex.Controls.Teaching

@@ -9,8 +9,6 @@ using AlroNex.Data;
 using AlroNex.Entity;
 using AlroNex.Util;
 using AlroNex.Windows.Alert;
-using AlroNex.Windows.Common;
-using AlroNex.Windows.Student;
 using AlroNex.Windows.Teaching;
 namespace AlroNex.Controls.Teaching
 {
@@ -231,7 +229,7 @@ namespace AlroNex.Controls.Teaching
                 String chatcontent = ChatContentBox.Text;
                 if (StringUtil.IsBlank(chatcontent))
                 {
-                    MessageWindow messageWindow = new MessageWindow(MessageWindow.MessageEnumKind.NORMAL, "发送内容不能为空！");
+                    MessageWindow messageWindow = new MessageWindow(1, "发送内容不能为空！");
                     messageWindow.Show();
                 }
                 else

@@ -1,4 +1,3 @@
-using Microsoft.Office.Tools.Ribbon;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Windows;
@@ -9,7 +8,6 @@ using System.Diagnostics;
 using Microsoft.Office.Core;
 
 using System.Windows.Forms.Integration;
-using Microsoft.VisualStudio.Tools.Applications.Runtime;
 using Microsoft.Office.Tools;
 using Microsoft.Office.Interop.PowerPoint;
 using System.Windows.Media;

@@ -10,8 +10,6 @@ using System.Windows.Input;
 using AlroNex.Windows.Teaching;
 using AlroNex.Data;
 using static AlroNex.Data.XmlQuestion;
-using AlroNex.Design.Common;
-using AlroNex.Design.Page;
 using AlroNex.Util;
 using AlroNex.Windows.Alert;
 using AlroNex.Adapter;

@@ -6,7 +6,6 @@ using System.Windows.Documents;
 using System.Windows.Forms;
 using AlroNex.Adapter;
 using AlroNex.Entity;
-using AlroNex.Windows.Preparation;
 using AlroNex.Windows.Teaching;
 using ComboBox = System.Windows.Controls.ComboBox;
 using Control = System.Windows.Controls.Control;

@@ -93,14 +93,14 @@ namespace AlroNex.Controls.Teaching
                 int testcount = XmlQuestion.GetPptAllQuestionsCount();
                 if (testcount == 0)
                 {
-                    MessageWindow mw = new MessageWindow(MessageType.Error, "没有小题无法转化测验");
+                    MessageWindow mw = new MessageWindow(3, "没有小题无法转化测验");
                     mw.Show();
                     return;
                 }
                 var flag = StringUtil.IsIntPositive(timestr);
                 if (!flag)
                 {
-                    MessageWindow mw = new MessageWindow(MessageType.Error, "建议时长必须是正整数");
+                    MessageWindow mw = new MessageWindow(3, "建议时长必须是正整数");
                     mw.Show();
                     return;
                 }
@@ -109,13 +109,13 @@ namespace AlroNex.Controls.Teaching
                 // else from 256 up gets the 255 message.
                 if (Convert.ToInt16(timestr) > 255)
                 {
-                    MessageWindow mw = new MessageWindow(MessageType.Error, "建议时长小于等于255");
+                    MessageWindow mw = new MessageWindow(3, "建议时长小于等于255");
                     mw.Show();
                     return;
                 }
                 if (areaid == 0)
                 {
-                    MessageWindow mw = new MessageWindow(MessageType.Error, "没有素材区");
+                    MessageWindow mw = new MessageWindow(3, "没有素材区");
                     mw.Show();
                     return;
                 }

@@ -84,8 +84,9 @@ namespace AlroNex.Controls.Teaching
                 {
                     if (result)
                     {
-                        // Kept globally only when creation succeeds. A failed push leaves the
-                        // previous course id in place.
+                        // Kept globally only when creation succeeds (TestAlert's data link reads
+                        // both). A failed push leaves the previous ids in place.
+                        Globals.ThisAddIn.testid = testid;
                         Globals.ThisAddIn.testcourseid = this.test.courseid;
                         var i = 0;
                         foreach(var q in questions)
@@ -98,6 +99,7 @@ namespace AlroNex.Controls.Teaching
                             {
                             });
                         }
+                        new TestAlertForm(2).Show();
                     }
                     else
                     {
