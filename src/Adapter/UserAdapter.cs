@@ -1,6 +1,5 @@
 using AlroNex.Constant;
 using AlroNex.Entity;
-using System;
 using System.Collections.Generic;
 
 namespace AlroNex.Adapter
@@ -17,79 +16,28 @@ namespace AlroNex.Adapter
         /// <summary>
         /// 手机号密码登录，返回用户id、用户名和头像地址
         /// </summary>
-        public static async void doLogin(string tel, string password, UserLoginDelegate callback)
+        public static void doLogin(string tel, string password, UserLoginDelegate callback)
         {
-            bool called = false;
-            try
-            {
-                Dictionary<string, string> dict = new Dictionary<string, string> { { "phone", tel }, { "password", password } };
-                User user = await TeachingAdapter.postdata(Globals.ThisAddIn.islocal ? ApiConstant.LOGIN_API_LOCAL : ApiConstant.LOGIN_API, dict, d =>
-                {
-                    User u = d.ToObject<User>();
-                    if (u == null || string.IsNullOrEmpty(u.userid)) throw new Exception("没有用户信息");
-                    return u;
-                });
-                called = true;
-                callback(true, user, "");
-            }
-            catch (Exception e)
-            {
-                ErrorAdapter.saveerror("error", "UserAdapter.cs", e.Message, e.StackTrace);
-                if (!called) callback(false, null, e.Message);
-            }
+            TeachingAdapter.post(Globals.ThisAddIn.islocal ? ApiConstant.LOGIN_API_LOCAL : ApiConstant.LOGIN_API,
+                () => new Dictionary<string, string> { { "phone", tel }, { "password", password } }, d => d.ToObject<User>(), (result, user, error) => callback(result, user, error));
         }
 
         /// <summary>
         /// 获取打开管理网页用的token
         /// </summary>
-        public static async void doTestLogin(string userid, TestUserLoginDelegate callback)
+        public static void doTestLogin(string userid, TestUserLoginDelegate callback)
         {
-            bool called = false;
-            try
-            {
-                Dictionary<string, string> dict = new Dictionary<string, string> { { "userid", userid } };
-                string token = await TeachingAdapter.postdata(Globals.ThisAddIn.islocal ? ApiConstant.TEST_LOGIN_API_LOCAL : ApiConstant.TEST_LOGIN_API, dict, d => (string)d["token"]);
-                called = true;
-                callback(true, token, "");
-            }
-            catch (Exception e)
-            {
-                ErrorAdapter.saveerror("error", "UserAdapter.cs", e.Message, e.StackTrace);
-                if (!called) callback(false, null, e.Message);
-            }
+            TeachingAdapter.post(Globals.ThisAddIn.islocal ? ApiConstant.TEST_LOGIN_API_LOCAL : ApiConstant.TEST_LOGIN_API,
+                () => new Dictionary<string, string> { { "userid", userid } }, d => (string)d["token"], (result, token, error) => callback(result, token, error));
         }
 
         /// <summary>
-        /// 获取老师的课程列表（含班级、课表和章节，章节列表不为null）
+        /// 获取老师的课程列表（含班级、课表和章节）
         /// </summary>
-        public static async void GetCourseList(int userid, CourseListDelegate callback)
+        public static void GetCourseList(int userid, CourseListDelegate callback)
         {
-            bool called = false;
-            try
-            {
-                Dictionary<string, string> dict = new Dictionary<string, string> { { "userid", userid.ToString() } };
-                List<Course> courselist = await TeachingAdapter.postdata(Globals.ThisAddIn.islocal ? ApiConstant.COURSELIST_API_LOCAL : ApiConstant.COURSELIST_API, dict, d =>
-                {
-                    List<Course> list = d.ToObject<List<Course>>();
-                    foreach (Course course in list)
-                    {
-                        if (course.chapters == null) course.chapters = new List<Chapter>();
-                        if (course.classlist == null) course.classlist = new List<ClassEntity>();
-                        foreach (ClassEntity item in course.classlist)
-                        {
-                            if (item.schedulelist == null) item.schedulelist = new List<ScheduleDetail>();
-                        }
-                    }
-                    return list;
-                });
-                called = true;
-                callback(true, courselist, "");
-            }
-            catch (Exception e)
-            {
-                ErrorAdapter.saveerror("error", "UserAdapter.cs", e.Message, e.StackTrace);
-                if (!called) callback(false, null, e.Message);
-            }
+            TeachingAdapter.post(Globals.ThisAddIn.islocal ? ApiConstant.COURSELIST_API_LOCAL : ApiConstant.COURSELIST_API,
+                () => new Dictionary<string, string> { { "userid", userid.ToString() } }, d => d.ToObject<List<Course>>(), (result, courselist, error) => callback(result, courselist, error));
         }
     }
 }
