@@ -102,6 +102,10 @@ namespace PowerPointHost
                     Console.WriteLine("pressed " + id + ": " + e.GetType().Name + ": " + e.Message);
                 }
                 Pump(wait);
+                if (application.ActivePresentation.SlideShowWindow != null)
+                {
+                    Console.WriteLine("slide show running on slide " + application.ActivePresentation.SlideShowWindow.View.Slide.SlideIndex);
+                }
                 foreach (Form form in System.Windows.Forms.Application.OpenForms)
                 {
                     Console.WriteLine("window open: " + form.GetType().Name + " " + string.Join(" ", form.Controls.Cast<Control>().Select(c => c.Text)));
