@@ -49,6 +49,8 @@ namespace AlroNex.Tests
             Environment.SetEnvironmentVariable("ALRONEX_SERVER", root);
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Home);
             Application.ActivePresentation = new PowerPoint.Presentation("/decks/lesson.pptx", 3);
+            // Callbacks come back on the thread pool: nothing pumps a window message loop here.
+            SynchronizationContext.SetSynchronizationContext(null);
             AddIn = new ThisAddIn(Application);
             Ribbon = (Ribbon)AddIn.Load();
             Ribbon.Ribbon_Load(new RibbonUI());
@@ -65,6 +67,7 @@ namespace AlroNex.Tests
         public static T Wait<T>(Action<Action<T>> call)
         {
             T answer = default(T);
+            SynchronizationContext.SetSynchronizationContext(null);
             using (ManualResetEventSlim done = new ManualResetEventSlim())
             {
                 call(a => { answer = a; done.Set(); });
