@@ -23,11 +23,6 @@ namespace PowerPointHost
 
     class RibbonUI : IRibbonUI
     {
-        public void Invalidate()
-        {
-            Console.WriteLine("ribbon invalidated");
-        }
-
         public void InvalidateControl(string ControlID)
         {
             Console.WriteLine("ribbon invalidated " + ControlID);

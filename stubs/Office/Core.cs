@@ -14,7 +14,6 @@ namespace Microsoft.Office.Core
 
     public interface IRibbonUI
     {
-        void Invalidate();
         void InvalidateControl(string ControlID);
     }
 
@@ -67,9 +66,7 @@ namespace Microsoft.Office.Core
             this.document = document;
         }
 
-        public string NamespaceURI { get { return document.DocumentElement.NamespaceURI; } }
-
-        public string XML { get { return document.OuterXml; } }
+        internal string NamespaceURI { get { return document.DocumentElement.NamespaceURI; } }
 
         public CustomXMLNodes SelectNodes(string XPath)
         {

@@ -1,7 +1,6 @@
 // Stand-in for the VSTO runtime (Microsoft.Office.Tools): the add-in base class, its custom task
 // panes, and the call by which the host loads an add-in and obtains its ribbon.
 using System;
-using System.Collections.Generic;
 using System.Windows.Forms;
 using Microsoft.Office.Core;
 
@@ -50,31 +49,15 @@ namespace Microsoft.Office.Tools
 
     public class CustomTaskPaneCollection
     {
-        private readonly List<CustomTaskPane> panes = new List<CustomTaskPane>();
-
-        public int Count { get { return panes.Count; } }
-
         public CustomTaskPane Add(UserControl control, string title)
         {
-            CustomTaskPane pane = new CustomTaskPane(control, title);
-            panes.Add(pane);
-            return pane;
+            return new CustomTaskPane();
         }
     }
 
-    /// <summary>A pane beside the slides, holding a Windows Forms control.</summary>
+    /// <summary>A pane beside the slides, holding a Windows Forms control (nothing is drawn here).</summary>
     public class CustomTaskPane
     {
-        internal CustomTaskPane(UserControl control, string title)
-        {
-            Control = control;
-            Title = title;
-        }
-
-        public UserControl Control { get; private set; }
-
-        public string Title { get; private set; }
-
         public bool Visible { get; set; }
     }
 }

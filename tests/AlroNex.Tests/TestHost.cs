@@ -19,8 +19,6 @@ namespace AlroNex.Tests
 
     class RibbonUI : IRibbonUI
     {
-        public void Invalidate() { }
-
         public void InvalidateControl(string ControlID) { }
     }
 
