@@ -563,12 +563,13 @@ namespace AlroNex
                     {
                         if (res)//如果关闭失败授权将不会被撤销
                         {
-                            // Zeroing teachingid is what flips GetVisible. The three invalidations
-                            // below make the ribbon call it again, which brings back the start
-                            // button and hides continue and close.
+                            // Zeroing teachingid is what flips GetVisible and GetLabel. The
+                            // invalidations below make the ribbon call them again, which brings
+                            // back the start button and the login label and hides continue and close.
                             Globals.ThisAddIn.teachingid = 0;
                             Globals.ThisAddIn.courseid = 0;
                             Globals.ThisAddIn.classid = 0;
+                            ribbon.InvalidateControl("loginButton");
                             ribbon.InvalidateControl("startButton");
                             ribbon.InvalidateControl("continueButton");
                             ribbon.InvalidateControl("closeButton");

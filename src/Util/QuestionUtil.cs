@@ -79,7 +79,7 @@ namespace AlroNex.Util
         }
 
         /// <summary>
-        /// Flattens the editor into storage form: each image becomes its source URI wrapped in
+        /// Flattens the editor into storage form: each image becomes its local file path wrapped in
         /// IMAGE_STRING_SPLIT, and each text run is followed by a newline. Blocks other than
         /// Paragraph are skipped, and so are inlines other than image containers, runs and spans.
         /// </summary>
@@ -102,7 +102,7 @@ namespace AlroNex.Util
                                 // This cast assumes every InlineUIContainer holds an Image; any
                                 // other child throws, and the method then returns an empty string.
                                 Image image = (Image)container.Child;
-                                totalText += ApiConstant.IMAGE_STRING_SPLIT+image.Source.ToString() + ApiConstant.IMAGE_STRING_SPLIT + "\n";
+                                totalText += ApiConstant.IMAGE_STRING_SPLIT+((BitmapImage)image.Source).UriSource.LocalPath + ApiConstant.IMAGE_STRING_SPLIT + "\n";
                             }
                             else if (paragraph.Inlines.ElementAt(j).GetType().Equals(typeof(Run)))
                             {
@@ -170,7 +170,7 @@ namespace AlroNex.Util
                         Image image = new Image();
                         BitmapImage bitmap = new BitmapImage(); 
                         image.IsEnabled = true;
-                        bitmap.BeginInit(); bitmap.UriSource = new Uri(filepath, UriKind.Relative);
+                        bitmap.BeginInit(); bitmap.UriSource = new Uri(filepath, UriKind.Absolute);
                         bitmap.EndInit();  image.Source = bitmap;
                         // Images larger than 100 pixels on either side are shown at 20% of their
                         // size. For example, 500x300 is shown as 100x60. Smaller images are left
@@ -354,7 +354,7 @@ namespace AlroNex.Util
                         var image = new System.Windows.Controls.Image();
                         var bitMap = new BitmapImage();
                         image.IsEnabled = true;
-                        bitMap.BeginInit();  bitMap.UriSource = new Uri(filepath, UriKind.Relative);
+                        bitMap.BeginInit();  bitMap.UriSource = new Uri(filepath, UriKind.Absolute);
                         bitMap.EndInit();  image.Source = bitMap;
                         if (bitMap.Height > 100 || bitMap.Width > 100)
                         {

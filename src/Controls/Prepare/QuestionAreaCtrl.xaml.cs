@@ -14,8 +14,8 @@ namespace AlroNex.Controls.Prepare
     public partial class QuestionAreaCtrl : UserControl
     {
         /// <summary>
-        /// Holds the question controls in display order; after InitListViewByOrder, position i
-        /// carries Ranking i + 1.
+        /// Holds the question controls in display order; after InitListView or InitListViewByOrder,
+        /// position i carries Ranking i + 1.
         /// </summary>
         private List<QuestionDetailCtrl> questionList = new List<QuestionDetailCtrl>();
         public QuestionAreaCtrl()
@@ -37,12 +37,13 @@ namespace AlroNex.Controls.Prepare
                     this.questionList.Add(questionDetailCtrl);
                 }
                 // The order comes from the comparison that QuestionDetailCtrl defines. After this
-                // sort, position i is shown as question number i + 1.
+                // sort, position i is shown as question number i + 1 and stored as Ranking i + 1.
                 questionList.Sort();
                 for (int i = 0; i < this.questionList.Count; i++)
                 {
                     QuestionDetailCtrl questionDetailCtrl = this.questionList[i];
                     this.listBox.Items.Add(questionDetailCtrl);
+                    questionDetailCtrl.question.Ranking = i + 1;
                     questionDetailCtrl.refresh(this.questionList.Count, i+1);
                 }
                 this.label.Content = "小题（共" + questionList.Count + "题）";
