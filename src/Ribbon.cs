@@ -553,19 +553,19 @@ namespace AlroNex
                 //确定按钮回调事件
                 if (result)
                 {
-                    // The lesson time is cleared before the server call, so it is gone even if
-                    // closing then fails and the lesson stays active.
-                    Globals.ThisAddIn.teachingtime = "";
-                    // The local lesson state is cleared only when the server confirms the close.
-                    // If the call fails, teachingid stays non-zero, so the continue and close
-                    // buttons stay visible and the teacher can try again.
+                    // The local lesson state, lesson time included, is cleared only when the server
+                    // confirms the close. If the call fails, the error is shown and teachingid stays
+                    // non-zero, so the continue and close buttons stay visible and the teacher can
+                    // try again.
                     TeachingAdapter.CloseTeaching(Globals.ThisAddIn.teachingid, (res, error) =>
                     {
                         if (res)//如果关闭失败授权将不会被撤销
                         {
                             // Zeroing teachingid is what flips GetVisible and GetLabel. The
                             // invalidations below make the ribbon call them again, which brings
-                            // back the start button and the login label and hides continue and close.
+                            // back the start button, the question buttons and the login label and
+                            // hides continue and close.
+                            Globals.ThisAddIn.teachingtime = "";
                             Globals.ThisAddIn.teachingid = 0;
                             Globals.ThisAddIn.courseid = 0;
                             Globals.ThisAddIn.classid = 0;
@@ -573,6 +573,7 @@ namespace AlroNex
                             ribbon.InvalidateControl("startButton");
                             ribbon.InvalidateControl("continueButton");
                             ribbon.InvalidateControl("closeButton");
+                            ribbon.Invalidate();
                             // Question and answer sets and the file list belong to the lesson that
                             // just ended. They are emptied so a new lesson starts with no
                             // leftovers.
@@ -590,7 +591,8 @@ namespace AlroNex
                         }
                         else
                         {
-
+                            MessageWindow alert2 = new MessageWindow(3, error);
+                            alert2.Show();
                         }
                     });
                 }
@@ -717,16 +719,13 @@ namespace AlroNex
 
 
         /// <summary>
-        /// The test looks for ".pptx" or ".PPTX" anywhere in the full path, not only at the end,
-        /// and any other mixed case fails. It reads ActivePresentation, so it needs an open
-        /// presentation.
+        /// The full path must end in ".pptx", in any case. It reads ActivePresentation, so it
+        /// needs an open presentation.
         /// </summary>
         public bool ISPPTX()
         {
-            // FullName includes the folder path, so a folder name that contains ".pptx" also
-            // passes this test.
             string PPTName = Globals.ThisAddIn.Application.ActivePresentation.FullName;
-            if (PPTName.IndexOf(".pptx") == -1 && PPTName.IndexOf(".PPTX") == -1)
+            if (!PPTName.EndsWith(".pptx", StringComparison.OrdinalIgnoreCase))
             {
                 return false;
             }

@@ -27,6 +27,11 @@ namespace PowerPointHost
         {
             Console.WriteLine("ribbon invalidated " + ControlID);
         }
+
+        public void Invalidate()
+        {
+            Console.WriteLine("ribbon invalidated");
+        }
     }
 
     static class Program

@@ -35,11 +35,13 @@ namespace AlroNex.Adapter
 
                     if (System.IO.File.Exists(filepath))
                     {
-                        System.IO.StreamWriter m_streamWriter = new System.IO.StreamWriter(filepath,true, Encoding.Default);
-                        m_streamWriter.WriteLine("************************************************START******************************************************************");
-                        m_streamWriter.WriteLine(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff") + "  " + type + "  - - -" + filename + "\n ==>message:" + Message + "\n ==>StackTrace:" + StackTrace);
-                        m_streamWriter.WriteLine("*************************************************END*******************************************************************");
-                        m_streamWriter.Close();
+                        using (System.IO.StreamWriter m_streamWriter = new System.IO.StreamWriter(filepath,true, Encoding.Default))
+                        {
+                            m_streamWriter.WriteLine("************************************************START******************************************************************");
+                            m_streamWriter.WriteLine(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff") + "  " + type + "  - - -" + filename + "\n ==>message:" + Message + "\n ==>StackTrace:" + StackTrace);
+                            m_streamWriter.WriteLine("*************************************************END*******************************************************************");
+                            m_streamWriter.Close();
+                        }
                     }
                 }
                     

@@ -59,8 +59,13 @@ namespace AlroNex.Data
                     activePresentation.CustomXMLParts.Add(xmlDataRoot.Xml);
                     customXMLParts = activePresentation.CustomXMLParts.SelectByNamespace(XmlConstant.RootNameSpace);
                 }
-                // Each part is handled on its own. With several parts, a question missing from one
-                // is appended to that one.
+                // A question lives in one part only: it is updated where it is found, and appended
+                // to the first part when no part holds it yet.
+                bool exists = false;
+                foreach (CustomXMLPart item in customXMLParts)
+                {
+                    exists = exists || item?.SelectSingleNode(XmlManager.GetQuestionXPathByQuestionId(question.AddInQuestionId)) != null;
+                }
                 foreach (CustomXMLPart item in customXMLParts)
                 {
                     CustomXMLNode node1 = item?.SelectSingleNode(XmlManager.GetQuestionXPathByQuestionId(question.AddInQuestionId));
@@ -102,14 +107,23 @@ namespace AlroNex.Data
                             {
                                 node.Text = question.Options;
                             }
+                            if ("QuestionType".Equals(node.BaseName))
+                            {
+                                node.Text = question.QuestionType.ToString();
+                            }
+                            if ("DisorderFlag".Equals(node.BaseName))
+                            {
+                                node.Text = question.DisorderFlag.ToString();
+                            }
                         }
-                    }else
+                    }else if (!exists)
                     {
                         //添加问题
                         CustomXMLNode node = item?.SelectSingleNode(XmlDataRoot.XPath);
                         // CreateNode throws when the part has no root node, and the catch below
                         // then logs it.
                         question.CreateNode(node);
+                        exists = true;
                     }
                     
                 }
@@ -121,8 +135,8 @@ namespace AlroNex.Data
         }
 
         /// <summary>
-        /// The result comes from the last part in the loop. With no parts it is a blank question
-        /// with a fresh id.
+        /// The result comes from the part that holds the question, and is null when no part holds
+        /// it (or on a failure, which is logged). With no parts it is a blank question with a fresh id.
         /// </summary>
         internal static TeachingQuestion GetQuestionById(string QuestionId)
         {
@@ -135,14 +149,18 @@ namespace AlroNex.Data
                 {
                     CustomXMLNode node = item.SelectSingleNode(XmlManager.GetQuestionXPathByQuestionId(QuestionId));
                     
-                    // A null node makes the constructor throw, so a missing id ends in the catch,
-                    // which returns null without logging.
-                    teachingQuestion = new TeachingQuestion(node);
+                    //问题只保存在一个部件中，找到即返回
+                    if (node != null)
+                    {
+                        return new TeachingQuestion(node);
+                    }
+                    teachingQuestion = null;
                 }
                 return teachingQuestion;
             }
             catch(Exception e)
             {
+                Adapter.ErrorAdapter.saveerror("error", "XmlQueston.cs", e.Message, e.StackTrace);
                 return null;
             }
             
@@ -236,8 +254,8 @@ namespace AlroNex.Data
         }
 
         /// <summary>
-        /// Returns as soon as the first part has been counted, so only that part is counted. Gives
-        /// 0 with no parts or on failure.
+        /// Counts the questions of every matching part, as GetPptAllQuestions reads them. Gives 0
+        /// with no parts or on failure.
         /// </summary>
         internal static int GetPptAllQuestionsCount()
         {
@@ -245,12 +263,13 @@ namespace AlroNex.Data
             {
                 Presentation activePresentation = Globals.ThisAddIn.Application.ActivePresentation;
                 CustomXMLParts customXMLParts = activePresentation.CustomXMLParts.SelectByNamespace(XmlConstant.RootNameSpace);
+                int count = 0;
                 foreach (CustomXMLPart item in customXMLParts)
                 {
                     CustomXMLNodes nodes = item?.SelectNodes("//" + XmlConstant.QuestionItemName);
-                    return nodes.Count;
+                    count += nodes.Count;
                 }
-                return 0;
+                return count;
             }
             catch (Exception e)
             {
@@ -420,12 +439,11 @@ namespace AlroNex.Data
             public bool IfSendAnswer { get; set; }
             
             /// <summary>
-            /// The default id has second precision. For example, two questions made within the same
-            /// second share an id such as 20240101093015, and the by-id lookups then match both.
+            /// The default id is a millisecond timestamp, such as 20240101093015123.
             /// </summary>
             public TeachingQuestion()
             {
-                this.AddInQuestionId = DateTime.Now.ToString("yyyyMMddHHmmss");
+                this.AddInQuestionId = DateTime.Now.ToString("yyyyMMddHHmmssfff");
                 Score = 5;
                 MinAnswerTime = 0;
                 AnswerTimeLimit = 0;
@@ -447,9 +465,7 @@ namespace AlroNex.Data
                 this.SendFlag = SendFlag;
                 this.CourseId = CourseId;
                 this.PPTSlideId = PPTSlideId;
-                // The AddInQuestionId argument is ignored. A millisecond timestamp is generated
-                // instead.
-                this.AddInQuestionId = DateTime.Now.ToString("yyyyMMddHHmmssfff");
+                this.AddInQuestionId = AddInQuestionId;
                 this.SendAnswerFlag = SendAnswerFlag;
    
                 this.AnswerTimeLimit = AnswerTimeLimit;

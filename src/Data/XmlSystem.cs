@@ -25,15 +25,13 @@ namespace AlroNex.Data
                 CustomXMLParts customXMLParts = activePresentation.CustomXMLParts.SelectByNamespace(XmlConstant.RootNameSpace);
                 foreach (CustomXMLPart item in customXMLParts)
                 {
-                    // Only the first part is checked. If it has no SystemInfo, null is returned
-                    // without looking at later parts.
+                    // The first part that has a SystemInfo gives the FileId.
                     CustomXMLNode node = item?.SelectSingleNode(XmlManager.GetSystemInfo());
                     if(node != null)
                     {
                         SystemInfo systemInfo = new SystemInfo(node);
                         return systemInfo.FileId;
                     }
-                    return null;
                     
                 }
                 return null;
@@ -168,16 +166,27 @@ namespace AlroNex.Data
                 }
                 foreach (CustomXMLPart item in customXMLParts)
                 {
+                    //已有系统信息节点时只修改其FileId
+                    CustomXMLNode systemNode = item.SelectSingleNode(XmlManager.GetSystemInfo());
+                    if (systemNode != null)
+                    {
+                        foreach (CustomXMLNode inode in systemNode.Attributes)
+                        {
+                            if ("FileId".Equals(inode.BaseName))
+                            {
+                                inode.Text = fileid;
+                            }
+                        }
+                        continue;
+                    }
                     CustomXMLNode node1 = item.SelectSingleNode(XmlDataRoot.XPath);
                     if (node1 == null)
                     {
                         //创建根节点
                         XmlDataRoot xmlDataRoot = new XmlDataRoot();
-                        // The new root is added as a separate part, so this re-select in the
-                        // current part can still return null, and CreateNode then throws.
-                        activePresentation.CustomXMLParts.Add(xmlDataRoot.Xml);
-
-                        node1 = item.SelectSingleNode(XmlDataRoot.XPath);
+                        // The new root is added as a separate part, so the root node is selected
+                        // in that new part.
+                        node1 = activePresentation.CustomXMLParts.Add(xmlDataRoot.Xml).SelectSingleNode(XmlDataRoot.XPath);
                     }
 
                     //创建系统信息节点

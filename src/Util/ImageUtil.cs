@@ -23,13 +23,17 @@ namespace AlroNex.Util
                     // The stream may already have been read while decoding the image, so it is
                     // rewound to copy it from the beginning.
                     stream.Position = 0;
-                    using (BinaryReader br = new BinaryReader(stream))
+                    // The reader leaves the stream open: it still belongs to the image.
+                    using (BinaryReader br = new BinaryReader(stream, System.Text.Encoding.UTF8, true))
                     {
                         buffer = br.ReadBytes((Int32)stream.Length);
                     }
                 }
             }
-            catch { }
+            catch (Exception e)
+            {
+                Adapter.ErrorAdapter.saveerror("error", "ImageUtil.cs", e.Message, e.StackTrace);
+            }
             return buffer;
         }
     }

@@ -154,9 +154,9 @@ namespace AlroNex.Util
                     }else
                     {
                         // The cache file name joins questionid, type and the part index. For
-                        // example, question "12", type 0 and index 1 give "1201.png". An existing
+                        // example, question "12", type 0 and index 1 give "12_0_1.png". An existing
                         // file is reused and not overwritten.
-                        string filepath = Globals.ThisAddIn.basefilepath + questionid + type + i + ".png";
+                        string filepath = Globals.ThisAddIn.basefilepath + questionid + "_" + type + "_" + i + ".png";
                         if(!System.IO.File.Exists(filepath))
                         {
                             System.IO.FileStream fs = new System.IO.FileStream(filepath, System.IO.FileMode.OpenOrCreate);
@@ -211,10 +211,13 @@ namespace AlroNex.Util
                     if (i % 2 != 0)
                     {
                         string src = spliteStrings[i];
-                        System.IO.Stream stream = System.IO.File.OpenRead(src);
-                        byte[] bt = new byte[stream.Length];
-                        stream.Read(bt, 0, bt.Length);
-                        stream.Seek(0, System.IO.SeekOrigin.Begin);
+                        byte[] bt;
+                        using (System.IO.Stream stream = System.IO.File.OpenRead(src))
+                        {
+                            bt = new byte[stream.Length];
+                            stream.Read(bt, 0, bt.Length);
+                            stream.Seek(0, System.IO.SeekOrigin.Begin);
+                        }
                         string base64String = Convert.ToBase64String(bt);
                         partContent += ApiConstant.IMAGE_STRING_SPLIT + base64String + ApiConstant.IMAGE_STRING_SPLIT;
                     }
@@ -340,7 +343,7 @@ namespace AlroNex.Util
                     }
                     else
                     {
-                        string filepath = Globals.ThisAddIn.basefilepath  + questionid+type+i + ".png";
+                        string filepath = Globals.ThisAddIn.basefilepath  + questionid + "_" + type + "_" + i + ".png";
                         if (!System.IO.File.Exists(filepath))
                         {
                             System.IO.FileStream fs = new System.IO.FileStream(filepath, System.IO.FileMode.OpenOrCreate);

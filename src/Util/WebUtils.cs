@@ -81,19 +81,22 @@ namespace AlroNex.Util
         {
             try
             {
-                HttpClient client = new HttpClient();
                 var uri = new Uri(Uri.EscapeUriString(url));
                 string tempfile=Globals.ThisAddIn.basefilepath +"yiweiaddin"+ version+".exe";
-                byte[] urlContents = await client.GetByteArrayAsync(uri);
+                byte[] urlContents;
+                using (HttpClient client = new HttpClient())
+                {
+                    urlContents = await client.GetByteArrayAsync(uri);
+                }
                 // An installer that already exists for this version is kept, and an empty download
                 // is ignored.
                 if (urlContents.Length!=0&& !File.Exists(tempfile))
                 {
-                    System.IO.FileStream fs = new System.IO.FileStream(tempfile,System.IO.FileMode.OpenOrCreate);
-                    System.IO.BinaryWriter bw = new System.IO.BinaryWriter(fs);
-                    bw.Write(urlContents);
-                    bw.Close();
-                    fs.Close();
+                    using (System.IO.FileStream fs = new System.IO.FileStream(tempfile,System.IO.FileMode.OpenOrCreate))
+                    using (System.IO.BinaryWriter bw = new System.IO.BinaryWriter(fs))
+                    {
+                        bw.Write(urlContents);
+                    }
                 }
             }
             catch (Exception ex)
@@ -107,9 +110,12 @@ namespace AlroNex.Util
         {
             foreach (var file in files)
             {
-                var stream = File.OpenRead(file.Value);
-                var st = new StreamContent(stream);
-                var aryData = st.ReadAsByteArrayAsync().Result;
+                byte[] aryData;
+                using (var stream = File.OpenRead(file.Value))
+                {
+                    var st = new StreamContent(stream);
+                    aryData = st.ReadAsByteArrayAsync().Result;
+                }
                 var content1 = new ByteArrayContent(aryData);
                 // Each file part is labelled with the multipart/form-data type, not the actual
                 // type of the file.

@@ -15,6 +15,7 @@ namespace Microsoft.Office.Core
     public interface IRibbonUI
     {
         void InvalidateControl(string ControlID);
+        void Invalidate();
     }
 
     public interface IRibbonControl

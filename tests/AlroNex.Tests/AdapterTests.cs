@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -139,6 +140,22 @@ namespace AlroNex.Tests
             var other = TestHost.Wait<(bool ok, int id, string error)>(done => TeachingAdapter.StartCourse(
                 new TeachingInfo { courseid = 1, classid = 21 }, (a, b, c) => done((a, b, c))));
             Assert.Equal((false, "该课程没有这个班级"), (other.ok, other.error));
+        }
+
+        [Fact]
+        public void LessonStartUploadsTheCoverAndLeavesItsFileFree()
+        {
+            string cover = Globals.ThisAddIn.basefilepath + "cover.jpg";
+            File.WriteAllBytes(cover, new byte[] { 1, 2, 3 });
+            try
+            {
+                Assert.Equal("cover.jpg", (string)ServerLesson(StartLesson(11))["cover"]["filename"]);
+                using (new FileStream(cover, FileMode.Open, FileAccess.ReadWrite, FileShare.None)) { }
+            }
+            finally
+            {
+                File.Delete(cover);
+            }
         }
 
         [Fact]

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using AlroNex.Data;
+using Microsoft.Office.Core;
 using Xunit;
 using TeachingQuestion = AlroNex.Data.XmlQuestion.TeachingQuestion;
 
@@ -30,11 +31,30 @@ namespace AlroNex.Tests
             Assert.Equal("1+1=?", XmlQuestion.GetQuestionById(q.AddInQuestionId).QuestionContent);
 
             q.QuestionContent = "2+2=?"; q.Options = "[{\"optionindex\":\"A\"}]"; q.RightAnswer = "B"; q.Analysis = "加法";
-            q.Score = 8; q.AnswerTimeLimit = 60; q.MinAnswerTime = 5; q.Ranking = 3;
+            q.Score = 8; q.AnswerTimeLimit = 60; q.MinAnswerTime = 5; q.Ranking = 3; q.QuestionType = 2; q.DisorderFlag = 0;
             XmlQuestion.saveQuestion(q);
             TeachingQuestion saved = Assert.Single(XmlQuestion.GetPptAllQuestions());
-            Assert.Equal(new object[] { q.AddInQuestionId, "2+2=?", q.Options, "B", "加法", 8, 60, 5, 3 },
-                new object[] { saved.AddInQuestionId, saved.QuestionContent, saved.Options, saved.RightAnswer, saved.Analysis, saved.Score, saved.AnswerTimeLimit, saved.MinAnswerTime, saved.Ranking });
+            Assert.Equal(new object[] { q.AddInQuestionId, "2+2=?", q.Options, "B", "加法", 8, 60, 5, 3, 2, 0 },
+                new object[] { saved.AddInQuestionId, saved.QuestionContent, saved.Options, saved.RightAnswer, saved.Analysis, saved.Score, saved.AnswerTimeLimit, saved.MinAnswerTime, saved.Ranking, saved.QuestionType, saved.DisorderFlag });
+        }
+
+        [Fact]
+        public void ADeckWithSeveralPartsKeepsEachQuestionOnce()
+        {
+            var deck = TestHost.Application.ActivePresentation;
+            deck.CustomXMLParts.Add(new XmlDataRoot().Xml);
+            deck.CustomXMLParts.Add(new XmlDataRoot().Xml);
+            TeachingQuestion a = Question(1, "a"), b = Question(2, "b");
+            XmlQuestion.saveQuestion(a);
+            // b was stored in the second part, as a deck from elsewhere may hold it.
+            CustomXMLPart second = deck.CustomXMLParts.SelectByNamespace(XmlConstant.RootNameSpace).Cast<CustomXMLPart>().Last();
+            b.CreateNode(second.SelectSingleNode(XmlDataRoot.XPath));
+
+            b.QuestionContent = "b2";
+            XmlQuestion.saveQuestion(b);
+            Assert.Equal(new[] { "a", "b2" }, XmlQuestion.GetPptAllQuestions().Select(q => q.QuestionContent));
+            Assert.Equal(2, XmlQuestion.GetPptAllQuestionsCount());
+            Assert.Equal(new[] { "a", "b2" }, new[] { a, b }.Select(q => XmlQuestion.GetQuestionById(q.AddInQuestionId).QuestionContent));
         }
 
         [Fact]
@@ -90,6 +110,7 @@ namespace AlroNex.Tests
                 Assert.Equal("13800000001", XmlSystem.GetRemenberTel());
                 Assert.Null(XmlSystem.GetFileId());
 
+                XmlSystem.SaveFileId("file-6");
                 XmlSystem.SaveFileId("file-7");
                 XmlSystem.SaveRemenberTel("13800000002");
                 // A deck without SystemInfo reads the first line of account.txt, which holds the last number saved.
@@ -101,6 +122,11 @@ namespace AlroNex.Tests
                 // The deck that has a SystemInfo node keeps its own number, whatever the file holds.
                 TestHost.Application.ActivePresentation = deck;
                 Assert.Equal(new[] { "file-7", "13800000002" }, new[] { XmlSystem.GetFileId(), XmlSystem.GetRemenberTel() });
+
+                // A root-namespace part without the data root: the FileId goes into a new part and is found there.
+                TestHost.OpenDeck().CustomXMLParts.Add("<Other xmlns=\"" + XmlConstant.RootNameSpace + "\"/>");
+                XmlSystem.SaveFileId("file-8");
+                Assert.Equal("file-8", XmlSystem.GetFileId());
             }
             finally
             {

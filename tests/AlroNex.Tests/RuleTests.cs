@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using AlroNex.Adapter;
+using AlroNex.Constant;
 using AlroNex.Util;
 using AlroNex.Windows.Alert;
 using Microsoft.Office.Core;
@@ -43,6 +44,22 @@ namespace AlroNex.Tests
             finally
             {
                 foreach (Form form in Application.OpenForms.OfType<MessageWindow>().ToList()) form.Close();
+            }
+        }
+
+        [Fact]
+        public void StoredContentEmbedsEachPictureAndLeavesItsFileFree()
+        {
+            string picture = Globals.ThisAddIn.basefilepath + Guid.NewGuid().ToString("N") + ".png", split = ApiConstant.IMAGE_STRING_SPLIT;
+            File.WriteAllBytes(picture, new byte[] { 1, 2, 3 });
+            try
+            {
+                Assert.Equal("前" + split + "AQID" + split + "后", QuestionUtil.GetRealContent("前" + split + picture + split + "后"));
+                using (new FileStream(picture, FileMode.Open, FileAccess.ReadWrite, FileShare.None)) { }
+            }
+            finally
+            {
+                File.Delete(picture);
             }
         }
 

@@ -20,6 +20,7 @@ namespace AlroNex.Tests
     class RibbonUI : IRibbonUI
     {
         public void InvalidateControl(string ControlID) { }
+        public void Invalidate() { }
     }
 
     /// <summary>
