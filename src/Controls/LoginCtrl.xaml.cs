@@ -144,10 +144,11 @@ namespace AlroNex.Controls
                     {
                         System.Drawing.Image avatarimage = null;
                         System.Drawing.Bitmap avatarbitmap = null;
+                        WebResponse response = null;
                         try
                         {
                             WebRequest request = WebRequest.Create(user.avatar);
-                            WebResponse response = request.GetResponse();
+                            response = request.GetResponse();
                             Stream stream = response.GetResponseStream();
                             avatarimage = System.Drawing.Image.FromStream(stream);
                             avatarbitmap = new System.Drawing.Bitmap(avatarimage);
@@ -164,12 +165,14 @@ namespace AlroNex.Controls
                         }
                         finally
                         {
-                            // Both images are disposed on every path, so the saved file is not
-                            // held open.
+                            // Both images and the response are released on every path, so the
+                            // saved file and the connection are not held open.
                             if (avatarimage != null)
                                 avatarimage.Dispose();
                             if (avatarbitmap != null)
                                 avatarbitmap.Dispose();
+                            if (response != null)
+                                response.Close();
                         }
                     }
 

@@ -53,7 +53,7 @@ namespace AlroNex.Controls.Alert
                 }
                 else
                 {
-
+                    new MessageWindow(3, error).Show();
                 }
             });
         }

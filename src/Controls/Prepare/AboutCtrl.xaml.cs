@@ -72,6 +72,10 @@ namespace AlroNex.Controls.Prepare
                 });
                 alertwindow.ShowDialog();
             }
+            else
+            {
+                new MessageWindow(2, "安装包下载未完成或失败，请稍后再试").Show();
+            }
         }
 
         private void CloseClick(object sender, RoutedEventArgs e)

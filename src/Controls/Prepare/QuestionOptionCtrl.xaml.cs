@@ -80,6 +80,11 @@ namespace AlroNex.Controls.Prepare
                 {
                     this.UpOrderButton.IsEnabled = false;
                 }
+                //最后一个选项无法下移
+                if (option.optionindex == lastoptionindex)
+                {
+                    this.DownOrderButton.IsEnabled = false;
+                }
                 this.parentctrl = parentctrl;		
 			    isInit= true;
             }
@@ -124,6 +129,11 @@ namespace AlroNex.Controls.Prepare
                 if (option.optionindex == "A")
                 {
                     this.UpOrderButton.IsEnabled = false;
+                }
+                //最后一个选项无法下移
+                if (option.optionindex == lastoptionindex)
+                {
+                    this.DownOrderButton.IsEnabled = false;
                 }
                 this.mparentctrl = parentctrl;
                 this.isMSelectquestion = true;

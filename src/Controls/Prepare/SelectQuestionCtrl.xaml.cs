@@ -430,13 +430,17 @@ namespace AlroNex.Controls.Prepare
                     selectquestion.Ranking = XmlQuestion.GetSlideQuestionCount(Globals.ThisAddIn.pptslideid) + 1;
                 }
                 // Saving, closing and refreshing happen only when a right answer was found.
-                // Otherwise the method returns silently.
+                // Otherwise, e.g. after the option marked right was deleted, a message is shown.
                 if (rightanswerindex != "")
                 {
                     selectquestion.RightAnswer = rightanswerindex;
                     XmlQuestion.saveQuestion(selectquestion);
                     parentwindow.Close();
                     Globals.ThisAddIn.refreshQuestionArea();
+                }
+                else
+                {
+                    new MessageWindow(3, "必须有一个正确答案").Show();
                 }
             }
             catch (Exception ex)

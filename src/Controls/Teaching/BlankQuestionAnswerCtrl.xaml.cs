@@ -111,6 +111,10 @@ namespace AlroNex.Controls.Teaching
                         //得分分数展示
                         this.ratelabel.Content = "得分率" + (answerinfo.scorerate * 100) + "%";
                     }
+                    else
+                    {
+                        new AlroNex.Windows.Alert.MessageWindow(3, error).Show();
+                    }
                 });
             }
             catch (System.Exception e)

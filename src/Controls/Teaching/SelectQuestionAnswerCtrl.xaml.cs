@@ -77,7 +77,8 @@ namespace AlroNex.Controls.Teaching
 
                 //正确答案和学生答案
                 TeachingAdapter.GetQuestionAnswerDataList(inquestion.AddInQuestionId, Globals.ThisAddIn.teachingid, inquestion.QuestionType, (result, answerinfo, error) => {
-                    // On failure the option list and score rate keep whatever they held.
+                    // On failure the option list and score rate keep whatever they held, and the
+                    // error is shown.
                     if (result)
                     {
                         List<OptionData> answerlist = answerinfo.optiondata;
@@ -129,7 +130,7 @@ namespace AlroNex.Controls.Teaching
                     else
                     {
                         //获取答案列表失败
-
+                        new AlroNex.Windows.Alert.MessageWindow(3, error).Show();
                     }
                 });
             }

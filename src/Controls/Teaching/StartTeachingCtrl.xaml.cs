@@ -249,7 +249,7 @@ namespace AlroNex.Controls.Teaching
 
         private void classlistBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            // Class id 0, or no selection, leaves the schedule box with its previous items.
+            // Class id 0, or no selection, empties the schedule box.
             int selectvalue = Convert.ToInt32(classlistBox.SelectedValue);
             if (selectvalue != 0)
             {
@@ -265,6 +265,10 @@ namespace AlroNex.Controls.Teaching
                         schedulelistBox.SelectedIndex = 0;
                     }
                 }
+            }
+            else
+            {
+                schedulelistBox.ItemsSource = null;
             }
         }
 

@@ -74,7 +74,7 @@ namespace AlroNex.Controls.Teaching
                     }
                     else
                     {
-
+                        new AlroNex.Windows.Alert.MessageWindow(3, error).Show();
                     }
                 });
             }
@@ -196,8 +196,9 @@ namespace AlroNex.Controls.Teaching
         }
 
         /// <summary>
-        /// Refills the schedule picker for the selected class. DisplayMemberPath and
-        /// SelectedValuePath are set before ItemsSource so the new items use those paths.
+        /// Refills the schedule picker for the selected class, or empties it when no class is
+        /// selected. DisplayMemberPath and SelectedValuePath are set before ItemsSource so the new
+        /// items use those paths.
         /// </summary>
         private void classlistBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
@@ -216,6 +217,10 @@ namespace AlroNex.Controls.Teaching
 
                     }
                 }
+            }
+            else
+            {
+                schedulelistBox.ItemsSource = null;
             }
         }
     }

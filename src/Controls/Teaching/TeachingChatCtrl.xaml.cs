@@ -247,7 +247,7 @@ namespace AlroNex.Controls.Teaching
                         }
                         else
                         {
-
+                            new MessageWindow(3, error).Show();
                         }
                     });
                 }

@@ -287,15 +287,15 @@ namespace AlroNex.Controls.Teaching
                                 ctrl.inquestion.IfSendQuestion = true;
                                 ctrl.InitWithQuestion();
                                 // Changing SelectedIndex to an index already selected raises no
-                                // SelectionChanged, so row 0 gets its highlight and buttons set by
-                                // hand.
-                                if (i == 0)
+                                // SelectionChanged, so an already selected row gets its highlight
+                                // and buttons set by hand.
+                                if (listBox.SelectedIndex == i)
                                 {
                                     ctrl.Selected();
                                     SendAnswerQuestionButton.IsEnabled = true;
                                     AnswerDetailButton.IsEnabled = true;
                                 }
-                                if (listBox.SelectedIndex < listBox.Items.Count - 1)
+                                if (listBox.SelectedIndex != i)
                                 {
                                     listBox.SelectedIndex = i;
                                     ctrl.Selected();
@@ -306,7 +306,7 @@ namespace AlroNex.Controls.Teaching
                     }
                     else
                     {
-                        
+                        new MessageWindow(3, error).Show();
                     }
                 });
             }
@@ -388,6 +388,7 @@ namespace AlroNex.Controls.Teaching
                                 }
                                 else
                                 {
+                                    new MessageWindow(3, error).Show();
                                 }
                             });
                         }
@@ -467,7 +468,7 @@ namespace AlroNex.Controls.Teaching
                     }
                     else
                     {
-
+                        new MessageWindow(3, error).Show();
                     }
                 });
             }
@@ -480,7 +481,7 @@ namespace AlroNex.Controls.Teaching
         /// <summary>
         /// Releases the answer for the selected question. The button is disabled first so a second
         /// click cannot send twice while waiting; on success it is not re-enabled, as the answer is
-        /// now released.
+        /// now released; on failure it is enabled again while that row is still selected.
         /// </summary>
         private void SendAnswerQuestionButton_Click(object sender, RoutedEventArgs e)
         {
@@ -511,7 +512,8 @@ namespace AlroNex.Controls.Teaching
                         }
                         else
                         {
-
+                            SendAnswerQuestionButton.IsEnabled = listBox.SelectedItem == ctrl;
+                            new MessageWindow(3, error).Show();
                         }
                     });
                 }

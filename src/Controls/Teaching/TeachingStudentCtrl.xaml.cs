@@ -106,6 +106,7 @@ namespace AlroNex.Controls.Teaching
                     }
                     else//加载失败
                     {
+                        new AlroNex.Windows.Alert.MessageWindow(3, error).Show();
                     }
                 });
 

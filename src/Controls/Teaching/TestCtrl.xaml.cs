@@ -104,10 +104,10 @@ namespace AlroNex.Controls.Teaching
                     mw.Show();
                     return;
                 }
-                // IsIntPositive has already passed, but a value above Int16 range (over 32767)
-                // makes Convert.ToInt16 throw. The catch logs it and no message is shown. Anything
-                // else from 256 up gets the 255 message.
-                if (Convert.ToInt16(timestr) > 255)
+                // IsIntPositive has already passed, so the text has no leading zero and more than
+                // three digits means above 255; checking the length first keeps Convert.ToInt16
+                // from overflowing on values over 32767. Anything from 256 up gets the 255 message.
+                if (timestr.Length > 3 || Convert.ToInt16(timestr) > 255)
                 {
                     MessageWindow mw = new MessageWindow(3, "建议时长小于等于255");
                     mw.Show();
@@ -130,7 +130,7 @@ namespace AlroNex.Controls.Teaching
                     }
                     else
                     {
-
+                        new MessageWindow(3, error).Show();
                     }
                 });
             }

@@ -75,6 +75,7 @@ namespace AlroNex.Controls.Teaching
                 {
                     var test = new MessageWindow(3, "当前PPT没有小题！");
                     test.Show();
+                    this.StartButton.IsEnabled = true;
                     return;
                 }
                 this.StartButton.Content = "推送中，请稍后...";
