@@ -563,8 +563,8 @@ namespace AlroNex
                         {
                             // Zeroing teachingid is what flips GetVisible and GetLabel. The
                             // invalidations below make the ribbon call them again, which brings
-                            // back the start button, the question buttons and the login label and
-                            // hides continue and close.
+                            // back the start button, the login label and every button hidden during
+                            // the lesson, and hides continue and close.
                             Globals.ThisAddIn.teachingtime = "";
                             Globals.ThisAddIn.teachingid = 0;
                             Globals.ThisAddIn.courseid = 0;
