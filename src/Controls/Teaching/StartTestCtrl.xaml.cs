@@ -11,7 +11,7 @@ using AlroNex.Windows.Teaching;
 namespace AlroNex.Controls.Teaching
 {
     /// <summary>
-    /// StartTest.xaml 的交互逻辑
+    /// StartTestCtrl.xaml 的交互逻辑
     /// </summary>
     public partial class StartTestCtrl : UserControl
     {
