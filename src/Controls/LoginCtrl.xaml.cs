@@ -226,12 +226,12 @@ namespace AlroNex.Controls
 
         private void toRegist(object sender, MouseButtonEventArgs e)
         {
-            Process.Start("http://edu.portal.example/manage/#/login");
+            Process.Start(ApiConstant.WEB_URL + "#/login");
         }
 
         private void toForgot(object sender, MouseButtonEventArgs e)
         {
-            Process.Start("http://edu.portal.example/manage/#/login");
+            Process.Start(ApiConstant.WEB_URL + "#/login");
         }
 
         private void CloseClick(object sender, RoutedEventArgs e)

@@ -6,7 +6,7 @@ namespace AlroNex.Data
     /// The element name and namespace must match XmlConstant, because every lookup selects parts by
     /// RootNameSpace.
     /// </summary>
-    [XmlRoot("RalbeVo", Namespace = XmlConstant.RootNameSpace, IsNullable = false)]
+    [XmlRoot(XmlConstant.RootName, Namespace = XmlConstant.RootNameSpace, IsNullable = false)]
     public class XmlDataRoot
     {
         /// <summary>

@@ -409,7 +409,7 @@ namespace AlroNex.Data
             public string Analysis { get; set; }
             [XmlAttribute("Score")]
             public int Score { get; set; }
-            [XmlAttribute("SlideIndex")]
+            [XmlAttribute(XmlConstant.SlideIndex)]
             public int SlideIndex { get; set; }
             [XmlAttribute("TeachingId")]
             public int TeachingId { get; set; }
@@ -417,9 +417,9 @@ namespace AlroNex.Data
             public int SendFlag { get; set; }
             [XmlAttribute("CourseId")]
             public int CourseId { get; set; }
-            [XmlAttribute("PPTSlideId")]
+            [XmlAttribute(XmlConstant.PPTSlideId)]
             public int PPTSlideId { get; set; }
-            [XmlAttribute("QuestionId")]
+            [XmlAttribute(XmlConstant.QuestionId)]
             public string AddInQuestionId { get; set; }
             [XmlAttribute("SendAnswerFlag")]
             public int SendAnswerFlag { get; set; }
@@ -508,7 +508,7 @@ namespace AlroNex.Data
                     {
                         this.QuestionType = Convert.ToInt16(item.Text);
                     }
-                    if ("QuestionId".Equals(item.BaseName))
+                    if (XmlConstant.QuestionId.Equals(item.BaseName))
                     {
                         this.AddInQuestionId = item.Text;
                     }
@@ -528,7 +528,7 @@ namespace AlroNex.Data
                     {
                         this.Score = Convert.ToInt32(item.Text);
                     }
-                    if ("SlideIndex".Equals(item.BaseName))
+                    if (XmlConstant.SlideIndex.Equals(item.BaseName))
                     {
                         this.SlideIndex = Convert.ToInt32(item.Text);
                     }

@@ -208,7 +208,7 @@ namespace AlroNex.Data
         [XmlType(XmlConstant.SystemItemName)]
         public class SystemInfo
         {
-            [XmlAttribute("RalbeVoSystemId")]
+            [XmlAttribute(XmlConstant.SystemId)]
             public string Id { get; set; }
             [XmlAttribute("FileId")]
             public string FileId { get; set; }
@@ -220,14 +220,12 @@ namespace AlroNex.Data
 
             public SystemInfo()
             {
-                // The same literal as XmlConstant.SystemIdValue. The XPath lookup depends on the
-                // two being equal.
-                this.Id = "RalbeVoSystem2018";
+                this.Id = XmlConstant.SystemIdValue;
             }
 
             public SystemInfo(String fileid,String tel)
             {
-                this.Id = "RalbeVoSystem2018";
+                this.Id = XmlConstant.SystemIdValue;
                 this.FileId = fileid;
                 this.Tel = tel;
             }

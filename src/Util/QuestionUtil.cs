@@ -27,7 +27,7 @@ namespace AlroNex.Util
             try
             {
                 List<String> rightList = new List<string>();
-                if(questionContent.IndexOf("###")==-1)
+                if(questionContent.IndexOf(ApiConstant.RIGHT_ANSWER_STRING_SPLIT_BLANK)==-1)
                 {
                     MessageWindow message = new MessageWindow(3, "题干不合法，请以###将正确答案标记出来!");
                     message.Show();
@@ -36,7 +36,7 @@ namespace AlroNex.Util
                 // Split on the ### marker: text outside markers lands at even indexes and marked
                 // answers at odd ones, so a correctly paired marking always gives an odd count.
                 // For example, "a###x###b###y###c" splits into 5 parts with answers "x" and "y".
-                string[] parts = Regex.Split(questionContent, "###", RegexOptions.IgnoreCase);
+                string[] parts = Regex.Split(questionContent, ApiConstant.RIGHT_ANSWER_STRING_SPLIT_BLANK, RegexOptions.IgnoreCase);
                 // An even part count means a marker has no partner, so the text is rejected and
                 // the user is shown a message.
                 if (parts.Count() % 2 == 0)
