@@ -255,8 +255,8 @@ namespace AlroNex
                 return;
             }
 
-            StartTestWindow satr = new StartTestWindow();
-            satr.Show();
+            StartTestWindow win = new StartTestWindow();
+            win.Show();
         }
 
         /// <summary>

@@ -64,29 +64,29 @@ namespace AlroNex.Controls
         /// </summary>
         private void ShowHeader(string remembertel)
         {
-            string str1 = Globals.ThisAddIn.baseuserpath + remembertel + ".png";
-            string str2 = Globals.ThisAddIn.baseuserpath + remembertel + "1.png";
-            if (File.Exists(str2) && File.Exists(str1))
+            string headerpath = Globals.ThisAddIn.baseuserpath + remembertel + ".png";
+            string otherheaderpath = Globals.ThisAddIn.baseuserpath + remembertel + "1.png";
+            if (File.Exists(otherheaderpath) && File.Exists(headerpath))
             {
-                FileInfo fileInfo1 = new FileInfo(str1);
-                FileInfo fileInfo2 = new FileInfo(str2);
-                if (fileInfo1.LastWriteTime > fileInfo2.LastWriteTime)
+                FileInfo headerinfo = new FileInfo(headerpath);
+                FileInfo otherheaderinfo = new FileInfo(otherheaderpath);
+                if (headerinfo.LastWriteTime > otherheaderinfo.LastWriteTime)
                 {
-                    headerimage1.Background = new ImageBrush(new BitmapImage(new Uri(str1)));
-                    this.currentheader = str1;
+                    headerimage1.Background = new ImageBrush(new BitmapImage(new Uri(headerpath)));
+                    this.currentheader = headerpath;
                 }
                 else
                 {
-                    headerimage1.Background = new ImageBrush(new BitmapImage(new Uri(str2)));
-                    this.currentheader = str2;
+                    headerimage1.Background = new ImageBrush(new BitmapImage(new Uri(otherheaderpath)));
+                    this.currentheader = otherheaderpath;
                 }
                 headerimage1.Visibility = Visibility.Visible;
                 headerimage2.Visibility = Visibility.Hidden;
             }
-            else if (!File.Exists(str2) && File.Exists(str1))
+            else if (!File.Exists(otherheaderpath) && File.Exists(headerpath))
             {
-                headerimage1.Background = new ImageBrush(new BitmapImage(new Uri(str1)));
-                this.currentheader = str1;
+                headerimage1.Background = new ImageBrush(new BitmapImage(new Uri(headerpath)));
+                this.currentheader = headerpath;
                 headerimage1.Visibility = Visibility.Visible;
                 headerimage2.Visibility = Visibility.Hidden;
             }
@@ -296,7 +296,7 @@ namespace AlroNex.Controls
         /// <summary>
         /// Runs on KeyUp, so the watermark reflects the password after the key's effect.
         /// </summary>
-        private void Password_KeyDown(object sender, KeyEventArgs e)
+        private void Password_KeyUp(object sender, KeyEventArgs e)
         {
             if (StringUtil.IsBlank(this.Password.Password))
                 this.passwordwatermark.Visibility = Visibility.Visible;

@@ -68,10 +68,10 @@ namespace AlroNex.Data
                 }
                 if (StringUtil.IsBlank(tel))
                 {
-                    String fileid = "account.txt";
-                    if (System.IO.File.Exists(Globals.ThisAddIn.baseuserpath + fileid))
+                    String filename = "account.txt";
+                    if (System.IO.File.Exists(Globals.ThisAddIn.baseuserpath + filename))
                     {
-                        using (System.IO.StreamReader file = new System.IO.StreamReader(Globals.ThisAddIn.baseuserpath + fileid, System.Text.Encoding.Default))
+                        using (System.IO.StreamReader file = new System.IO.StreamReader(Globals.ThisAddIn.baseuserpath + filename, System.Text.Encoding.Default))
                         {
                             string str = file.ReadLine();
                             // ReadLine returns null on an empty file, so this throws, and the
@@ -117,22 +117,22 @@ namespace AlroNex.Data
                     }
 
                 }
-                String fileid = "account.txt";
+                String filename = "account.txt";
                 if (!System.IO.Directory.Exists(Globals.ThisAddIn.baseuserpath))
                 {
                     System.IO.Directory.CreateDirectory(Globals.ThisAddIn.baseuserpath);
                 }
                 // Creating the file first means the check below always passes when this step
                 // succeeds.
-                if (!System.IO.File.Exists(Globals.ThisAddIn.baseuserpath + fileid))
+                if (!System.IO.File.Exists(Globals.ThisAddIn.baseuserpath + filename))
                 {
-                    System.IO.FileStream fs = System.IO.File.Create(Globals.ThisAddIn.baseuserpath + fileid);
+                    System.IO.FileStream fs = System.IO.File.Create(Globals.ThisAddIn.baseuserpath + filename);
                     fs.Close();
                 }
-                if (System.IO.File.Exists(Globals.ThisAddIn.baseuserpath + fileid))
+                if (System.IO.File.Exists(Globals.ThisAddIn.baseuserpath + filename))
                 {
                     // false means overwrite, so the file holds only the latest number.
-                    System.IO.StreamWriter file = new System.IO.StreamWriter(Globals.ThisAddIn.baseuserpath + fileid, false, System.Text.Encoding.Default);
+                    System.IO.StreamWriter file = new System.IO.StreamWriter(Globals.ThisAddIn.baseuserpath + filename, false, System.Text.Encoding.Default);
                     file.WriteLine(tel);
                     file.Close();
                 }

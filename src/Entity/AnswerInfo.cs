@@ -13,7 +13,7 @@ namespace AlroNex.Entity
         public Double scorerate { get; set; }
         public List<OptionData> optiondata { get; set; }
         //选择题柱状图数据
-        public List<ChatSeries> series { get; set; }
+        public List<ChartSeries> series { get; set; }
         public AnswerInfo()
         {
 
@@ -41,14 +41,14 @@ namespace AlroNex.Entity
     /// <summary>
     /// Chart axes and series. Each series holds yData and datashow lists of strings.
     /// </summary>
-    public class ChatSeries
+    public class ChartSeries
     {
         public List<string> xAxis { get; set; }
         public List<string> yAxis { get; set; }
 
         public List<SeriesData> datas { get; set; }
 
-        public ChatSeries()
+        public ChartSeries()
         {
 
         }

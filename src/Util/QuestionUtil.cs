@@ -243,11 +243,11 @@ namespace AlroNex.Util
                 var array = JArray.Parse(options);
                 List<QuestionOption> opionList =array.ToObject<List<QuestionOption>>();
                 List<QuestionOptionCtrl> questionOptions = new List<QuestionOptionCtrl>();
-                foreach (var opString in opionList)
+                foreach (var option in opionList)
                 {
                     // Every option control is given the optionindex of the last option in the
                     // list, so the list order decides that value.
-                    QuestionOptionCtrl optionCtrl = new QuestionOptionCtrl(opString, parentctrl, opionList.Last().optionindex);
+                    QuestionOptionCtrl optionCtrl = new QuestionOptionCtrl(option, parentctrl, opionList.Last().optionindex);
                     questionOptions.Add(optionCtrl);
                 }
                 foreach (var optionCtrl in questionOptions)
@@ -269,9 +269,9 @@ namespace AlroNex.Util
                 var array = JArray.Parse(options);
                 List<QuestionOption> opionList = array.ToObject<List<QuestionOption>>();
                 List<QuestionOptionCtrl> questionOptions = new List<QuestionOptionCtrl>();
-                foreach (var opString in opionList)
+                foreach (var option in opionList)
                 {
-                    QuestionOptionCtrl optionCtrl = new QuestionOptionCtrl(opString, parentctrl, opionList.Last().optionindex);
+                    QuestionOptionCtrl optionCtrl = new QuestionOptionCtrl(option, parentctrl, opionList.Last().optionindex);
                     questionOptions.Add(optionCtrl);
                 }
                 foreach (var optionCtrl in questionOptions)

@@ -214,7 +214,7 @@ namespace AlroNex.Tests
             r = TestHost.Wait<(bool ok, AnswerInfo info, string error)>(done => TeachingAdapter.GetQuestionAnswerDataList("20240304080000003", teachingid, 3, (a, b, c) => done((a, b, c))));
             Assert.True(r.ok, r.error);
             Assert.Equal(0.67, r.info.scorerate);
-            ChatSeries series = r.info.series[0];
+            ChartSeries series = r.info.series[0];
             Assert.Equal(new[] { "2x", "x" }, series.xAxis);
             Assert.Equal(new[] { "2", "1" }, series.datas[0].yData);
             Assert.Equal(new[] { "王五,赵六", "钱八" }, series.datas[0].datashow);

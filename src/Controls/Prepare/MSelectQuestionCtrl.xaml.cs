@@ -144,9 +144,9 @@ namespace AlroNex.Controls.Prepare
             QuestionOptionCtrl option = this.options[index];
             option.option.optionindex = optionindexarr[downindex];
             option.OptionIndexButton.Content = optionindexarr[downindex];
-            QuestionOptionCtrl upoption = this.options[downindex];
-            upoption.option.optionindex = optionIndex;
-            upoption.OptionIndexButton.Content = optionIndex;
+            QuestionOptionCtrl downoption = this.options[downindex];
+            downoption.option.optionindex = optionIndex;
+            downoption.OptionIndexButton.Content = optionIndex;
             this.RefreshOptions();
         }
 

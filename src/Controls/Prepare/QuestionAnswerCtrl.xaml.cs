@@ -16,7 +16,7 @@ namespace AlroNex.Controls.Prepare
     /// </summary>
     public partial class QuestionAnswerCtrl : System.Windows.Controls.UserControl
     {
-        public LiejuQuestionCtrl fquestionctrl;
+        public LiejuQuestionCtrl parentctrl;
 
         public QuestionAnswerCtrl()
         {
@@ -30,13 +30,13 @@ namespace AlroNex.Controls.Prepare
             // The index is kept as text in a collapsed TextBox, and CloseClick passes that same
             // string to the owning question control to identify the answer to remove.
             this.answerindex.Text = answerindex + "";
-            this.fquestionctrl = questionctrl;
+            this.parentctrl = questionctrl;
 
         }
 
         private void CloseClick(object sender, RoutedEventArgs e)
         {
-            fquestionctrl.deleteAnswer(answerindex.Text);
+            parentctrl.deleteAnswer(answerindex.Text);
         }
     }
 }

@@ -29,11 +29,11 @@ namespace AlroNex.Controls.Prepare
                 // Rebuilt on every load so that controls from an earlier slide are not kept when
                 // the slide changes.
                 this.questionList = new List<QuestionDetailCtrl>();
-                List<XmlQuestion.TeachingQuestion> schemeres = XmlQuestion.GetSlideQuestions(Globals.ThisAddIn.pptslideid);
+                List<XmlQuestion.TeachingQuestion> slidequestions = XmlQuestion.GetSlideQuestions(Globals.ThisAddIn.pptslideid);
                 this.listBox.Items.Clear();
-                for (int i = 0; i < schemeres.Count; i++)
+                for (int i = 0; i < slidequestions.Count; i++)
                 {
-                    QuestionDetailCtrl questionDetailCtrl = new QuestionDetailCtrl(schemeres[i], schemeres.Count,this);
+                    QuestionDetailCtrl questionDetailCtrl = new QuestionDetailCtrl(slidequestions[i], slidequestions.Count,this);
                     this.questionList.Add(questionDetailCtrl);
                 }
                 // The order comes from the comparison that QuestionDetailCtrl defines. After this

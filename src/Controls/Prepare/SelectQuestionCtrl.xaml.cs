@@ -121,12 +121,12 @@ namespace AlroNex.Controls.Prepare
         {
             int i = Array.IndexOf(optionindexarr, optionIndex);
             int upedindex = i - 1;   //获取被上移的位置
-            QuestionOptionCtrl quedui = options[i];
-            quedui.option.optionindex = optionindexarr[upedindex];
-            quedui.OptionIndexButton.Content = optionindexarr[upedindex];
-            QuestionOptionCtrl upedQuedui = options[upedindex];
-            upedQuedui.option.optionindex = optionIndex;
-            upedQuedui.OptionIndexButton.Content = optionIndex;
+            QuestionOptionCtrl option = options[i];
+            option.option.optionindex = optionindexarr[upedindex];
+            option.OptionIndexButton.Content = optionindexarr[upedindex];
+            QuestionOptionCtrl upoption = options[upedindex];
+            upoption.option.optionindex = optionIndex;
+            upoption.OptionIndexButton.Content = optionIndex;
             RefreshOptions();
         }
 
@@ -159,13 +159,13 @@ namespace AlroNex.Controls.Prepare
         internal void DownOption(string optionIndex)
         {
             int i = Array.IndexOf(optionindexarr, optionIndex);
-            int upedindex = i + 1;   //获取被上移的位置
-            QuestionOptionCtrl quedui = options[i];
-            quedui.option.optionindex = optionindexarr[upedindex];
-            quedui.OptionIndexButton.Content = optionindexarr[upedindex];
-            QuestionOptionCtrl upedQuedui = options[upedindex];
-            upedQuedui.option.optionindex = optionIndex;
-            upedQuedui.OptionIndexButton.Content = optionIndex;
+            int downindex = i + 1;   //获取被下移的位置
+            QuestionOptionCtrl option = options[i];
+            option.option.optionindex = optionindexarr[downindex];
+            option.OptionIndexButton.Content = optionindexarr[downindex];
+            QuestionOptionCtrl downoption = options[downindex];
+            downoption.option.optionindex = optionIndex;
+            downoption.OptionIndexButton.Content = optionIndex;
             RefreshOptions();
         }
 

@@ -79,8 +79,8 @@ namespace AlroNex.Controls.Teaching
                     }
                     else
                     {
-                        AlroNex.Windows.Alert.MessageWindow loginWindow = new AlroNex.Windows.Alert.MessageWindow(3, error);
-                        loginWindow.Show();
+                        AlroNex.Windows.Alert.MessageWindow window = new AlroNex.Windows.Alert.MessageWindow(3, error);
+                        window.Show();
                     }
                 });
             }

@@ -146,13 +146,13 @@ namespace AlroNex.Controls.Teaching
                     }
                 }
                 // 0 is passed when the test is not linked to a lesson-plan item.
-                int schedulecode = 0;//教学计划
+                int scheduleid = 0;//教学计划
                 if (IfConcat != false)
                 {
-                    schedulecode = Convert.ToInt32(schedulelistBox.SelectedValue);
+                    scheduleid = Convert.ToInt32(schedulelistBox.SelectedValue);
                 }
 
-                TestOptionsWindow window = new TestOptionsWindow(courseId, classid, schedulecode);
+                TestOptionsWindow window = new TestOptionsWindow(courseId, classid, scheduleid);
                 window.Show();
                 // The options window is shown before this one closes, so the add-in always has an
                 // open window.
@@ -202,12 +202,12 @@ namespace AlroNex.Controls.Teaching
         /// </summary>
         private void classlistBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            int courseid = Convert.ToInt32(classlistBox.SelectedValue);
-            if (courseid != 0)
+            int classid = Convert.ToInt32(classlistBox.SelectedValue);
+            if (classid != 0)
             {
                 foreach (ClassEntity item in classlist)
                 {
-                    if (courseid == item.classid)
+                    if (classid == item.classid)
                     {
                         schedulelistBox.DisplayMemberPath = "showname";
                         schedulelistBox.SelectedValuePath = "scheduledetailid";

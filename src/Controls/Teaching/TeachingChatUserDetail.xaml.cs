@@ -36,7 +36,7 @@ namespace AlroNex.Controls.Teaching
             {
                 // Any failure while filling the labels, including a null user, is logged and
                 // leaves the remaining fields at their XAML defaults.
-                UserNameLabel.Content = "第" + chatUser.slideindex + "页";
+                SlideIndexLabel.Content = "第" + chatUser.slideindex + "页";
                 TimeLabel.Content = chatUser.chatdate;
                 LastContentBlock.Text = chatUser.username + "：" + chatUser.lastchatcontent;
                 // Status 1 shows the not-handled button; every other value, including 0, shows the

@@ -66,7 +66,7 @@ namespace AlroNex.Controls.Teaching
             {
                 // This value is never used afterwards. It can throw when nothing in the window is
                 // a slide selection, which lands in the catch and re-enables the button.
-                int currentSlideIndex = Globals.ThisAddIn.Application.ActiveWindow.Selection.SlideRange.SlideID;
+                int currentSlideId = Globals.ThisAddIn.Application.ActiveWindow.Selection.SlideRange.SlideID;
                 // A lesson is registered only when none is active. If teachingid is already set,
                 // the click does nothing and the button stays disabled.
                 if (Globals.ThisAddIn.teachingid == 0)

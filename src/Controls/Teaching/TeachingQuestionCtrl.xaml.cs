@@ -185,12 +185,11 @@ namespace AlroNex.Controls.Teaching
                 // Only types 1 and 2 have an option list; other types leave OptionsBlock empty.
                 if (question.QuestionType == 1 || question.QuestionType == 2)
                 {
-                    string assumecontent = question.Options;
-                    List<QuestionOption> assumelist = QuestionUtil.StringToOptions(assumecontent);
+                    List<QuestionOption> options = QuestionUtil.StringToOptions(question.Options);
                     string optiontext = "";
-                    foreach(QuestionOption assumeoption in assumelist)
+                    foreach(QuestionOption option in options)
                     {
-                        optiontext += assumeoption.optionindex + "：" + assumeoption.optioncontent + "\n\n";
+                        optiontext += option.optionindex + "：" + option.optioncontent + "\n\n";
                     }
                     OptionsBlock.Text = optiontext;
                 }
@@ -411,8 +410,8 @@ namespace AlroNex.Controls.Teaching
             try
             {
                 int slideid = Globals.ThisAddIn.Application.ActivePresentation.SlideShowWindow.View.Slide.SlideID;
-                int examid = Globals.ThisAddIn.teachingid;
-                string questionid = XmlSystem.GetFileId();
+                int teachingid = Globals.ThisAddIn.teachingid;
+                string fileid = XmlSystem.GetFileId();
                 //检查是否有小题
                 var count = XmlQuestion.GetSlideNoSendQuestionCountById(Globals.ThisAddIn.Application.ActivePresentation.SlideShowWindow.View.Slide.SlideID);
                 // Checks by slide before any request so an already fully sent slide shows a
@@ -424,7 +423,7 @@ namespace AlroNex.Controls.Teaching
                     return;
                 }
 
-                Adapter.TeachingAdapter.BatchSendQuestion(slideid, examid, questionid, (bool result, string error) =>
+                Adapter.TeachingAdapter.BatchSendQuestion(slideid, teachingid, fileid, (bool result, string error) =>
                 {
                     if (result)
                     {

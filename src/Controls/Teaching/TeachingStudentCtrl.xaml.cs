@@ -49,19 +49,19 @@ namespace AlroNex.Controls.Teaching
         {
             try
             {
-                string userinfo = param.Text;
+                string userinfo = SearchBox.Text;
                 string signtype = "";
 
                 codelabel.Content = "加课码："+Globals.ThisAddIn.classcode;
 
-                // Signed-in (CourseBox) adds 2 and not-signed-in (NoCourseBox) adds 1, in that
+                // Signed-in (SignedBox) adds 2 and not-signed-in (NotSignedBox) adds 1, in that
                 // order. With both checked this builds "2,1,", which the trim below turns into
                 // "2,1". With neither checked, an empty string is sent.
-                if (CourseBox.IsChecked == true)
+                if (SignedBox.IsChecked == true)
                 {
                     signtype +=2+",";
                 }
-                if (NoCourseBox.IsChecked == true)
+                if (NotSignedBox.IsChecked == true)
                 {
                     signtype += 1 + ",";
                 }
@@ -98,8 +98,8 @@ namespace AlroNex.Controls.Teaching
                             listBox.Items.Clear();
                             foreach (User t in userlist)
                             {
-                                SignUserDetailCtrl log = new SignUserDetailCtrl(t);
-                                listBox.Items.Add(log);
+                                SignUserDetailCtrl ctrl = new SignUserDetailCtrl(t);
+                                listBox.Items.Add(ctrl);
                             }
                         });
 

@@ -87,18 +87,17 @@ namespace AlroNex.Controls.Teaching
                 // A null SelectedValue (no area selected or an empty list) converts to 0, which
                 // the areaid check below rejects.
                 int areaid = Convert.ToInt32(SourceAreaBox.SelectedValue);
-                string areaname = SourceNameBox.Text;
+                string testname = SourceNameBox.Text;
                 string timestr = TimeLimitBox.Text;
                 // An empty deck is reported first, before any field is checked.
-                int testcount = XmlQuestion.GetPptAllQuestionsCount();
-                if (testcount == 0)
+                int questioncount = XmlQuestion.GetPptAllQuestionsCount();
+                if (questioncount == 0)
                 {
                     MessageWindow mw = new MessageWindow(3, "没有小题无法转化测验");
                     mw.Show();
                     return;
                 }
-                var flag = StringUtil.IsIntPositive(timestr);
-                if (!flag)
+                if (!StringUtil.IsIntPositive(timestr))
                 {
                     MessageWindow mw = new MessageWindow(3, "建议时长必须是正整数");
                     mw.Show();
@@ -120,7 +119,7 @@ namespace AlroNex.Controls.Teaching
                     return;
                 }
                 // The time limit is sent as the typed text, already checked to be 1 to 255.
-                TeachingAdapter.SaveTestSource(Globals.ThisAddIn.userid, areaid, areaname, timestr, (bool result,string error) =>
+                TeachingAdapter.SaveTestSource(Globals.ThisAddIn.userid, areaid, testname, timestr, (bool result,string error) =>
                 {
                     if (result)
                     {

@@ -73,8 +73,8 @@ namespace AlroNex.Controls.Teaching
                 // server.
                 if(questions.Count == 0)
                 {
-                    var test = new MessageWindow(3, "当前PPT没有小题！");
-                    test.Show();
+                    var window = new MessageWindow(3, "当前PPT没有小题！");
+                    window.Show();
                     this.StartButton.IsEnabled = true;
                     return;
                 }
@@ -104,8 +104,8 @@ namespace AlroNex.Controls.Teaching
                     }
                     else
                     {
-                        var test = new MessageWindow(3, error);
-                        test.Show();
+                        var window = new MessageWindow(3, error);
+                        window.Show();
                     }
                     // Runs on both success and failure once the loop has issued its calls. This
                     // lets the teacher push the deck again.
