@@ -65,11 +65,11 @@ namespace AlroNex
         /// <summary>
         /// 设置按钮大图片
         /// </summary>
-        /// <param name="conrol"></param>
+        /// <param name="control"></param>
         /// <returns></returns>
-        public Bitmap GetImage(Microsoft.Office.Core.IRibbonControl conrol)
+        public Bitmap GetImage(Microsoft.Office.Core.IRibbonControl control)
         {
-            if (conrol.Id.Equals("loginButton"))
+            if (control.Id.Equals("loginButton"))
             {
                 if (Globals.ThisAddIn.userid == 0)
                 {
@@ -78,52 +78,52 @@ namespace AlroNex
                 else
                     return Resource.header;
             }
-            else if (conrol.Id.Equals("startButton"))
+            else if (control.Id.Equals("startButton"))
             {
                 return Resource.startteaching;
             }
-            else if (conrol.Id.Equals("wendaButton"))
+            else if (control.Id.Equals("wendaButton"))
             {
                 return Resource.simplequestion;
             }
-            else if (conrol.Id.Equals("liejuButton"))
+            else if (control.Id.Equals("liejuButton"))
             {
                 return Resource.simplequestion;
             }
-            else if (conrol.Id.Equals("blankButton"))
+            else if (control.Id.Equals("blankButton"))
             {
                 return Resource.blankquestion;
             }
-            else if (conrol.Id.Equals("selectButton"))
+            else if (control.Id.Equals("selectButton"))
             {
                 return Resource.selectquestion;
             }
-            else if (conrol.Id.Equals("mSelectButton"))
+            else if (control.Id.Equals("mSelectButton"))
             {
                 return Resource.mselectquestion;
             }
-            else if (conrol.Id.Equals("testButton"))
+            else if (control.Id.Equals("testButton"))
             {
                 return Resource.test;
             }
-            else if (conrol.Id.Equals("testStartButton"))
+            else if (control.Id.Equals("testStartButton"))
             {
                 return Resource.test;
                 
             }
-            else if (conrol.Id.Equals("webButton"))
+            else if (control.Id.Equals("webButton"))
             {
                 return Resource.test;
             }
-            else if (conrol.Id.Equals("continueButton"))
+            else if (control.Id.Equals("continueButton"))
             {
                 return Resource.startteaching;
             }
-            else if (conrol.Id.Equals("closeButton"))
+            else if (control.Id.Equals("closeButton"))
             {
                 return Resource.closeteaching;
             }
-            else if (conrol.Id.Equals("aboutButton"))
+            else if (control.Id.Equals("aboutButton"))
             {
                 return Resource.about;
             }
@@ -131,9 +131,9 @@ namespace AlroNex
             return Resource.hhh;
         }
 
-        public string GetLabel(Microsoft.Office.Core.IRibbonControl conrol)
+        public string GetLabel(Microsoft.Office.Core.IRibbonControl control)
         {
-            if (conrol.Id.Equals("loginButton"))
+            if (control.Id.Equals("loginButton"))
             {
                 // The order matters: a running lesson wins over the login state, so the label
                 // reads class information even when a user is signed in.
@@ -148,51 +148,51 @@ namespace AlroNex
                 else
                     return Globals.ThisAddIn.username+"\n退出登录\n";
             }
-            else if (conrol.Id.Equals("startButton"))
+            else if (control.Id.Equals("startButton"))
             {
                 return "\n开始教学\n";
             }
-            else if (conrol.Id.Equals("wendaButton"))
+            else if (control.Id.Equals("wendaButton"))
             {
                 return "\n问答题\n";
             }
-            else if (conrol.Id.Equals("liejuButton"))
+            else if (control.Id.Equals("liejuButton"))
             {
                 return "\n列举题\n";
             }
-            else if (conrol.Id.Equals("blankButton"))
+            else if (control.Id.Equals("blankButton"))
             {
                 return "\n填空题\n";
             }
-            else if (conrol.Id.Equals("selectButton"))
+            else if (control.Id.Equals("selectButton"))
             {
                 return "\n单选题\n";
             }
-            else if (conrol.Id.Equals("mSelectButton"))
+            else if (control.Id.Equals("mSelectButton"))
             {
                 return "\n多选题\n";
             }
-            else if (conrol.Id.Equals("testButton"))
+            else if (control.Id.Equals("testButton"))
             {
                 return "\n转化测验\n";
             }
-            else if (conrol.Id.Equals("continueButton"))
+            else if (control.Id.Equals("continueButton"))
             {
                 return "\n继续播放\n";
             }
-            else if (conrol.Id.Equals("closeButton"))
+            else if (control.Id.Equals("closeButton"))
             {
                 return "\n结束授课\n";
             }
-            else if (conrol.Id.Equals("aboutButton"))
+            else if (control.Id.Equals("aboutButton"))
             {
                 return "\n关于\n";
             }
-            else if (conrol.Id.Equals("testStartButton"))
+            else if (control.Id.Equals("testStartButton"))
             {
                 return "\n开始测验\n";
             }
-            else if (conrol.Id.Equals("webButton"))
+            else if (control.Id.Equals("webButton"))
             {
                 return "\n管理后台\n";
             }
@@ -204,8 +204,8 @@ namespace AlroNex
         /// <summary>
         /// 管理后台按钮回调事件
         /// </summary>
-        /// <param name="conrol"></param>
-        public void webButton_Click(Microsoft.Office.Core.IRibbonControl conrol)
+        /// <param name="control"></param>
+        public void webButton_Click(Microsoft.Office.Core.IRibbonControl control)
         {
             if (!ISPPTX())
             {
@@ -238,8 +238,8 @@ namespace AlroNex
         /// <summary>
         /// 测试开始按钮
         /// </summary>
-        /// <param name="conrol"></param>
-        public void testStartButton_Click(Microsoft.Office.Core.IRibbonControl conrol)
+        /// <param name="control"></param>
+        public void testStartButton_Click(Microsoft.Office.Core.IRibbonControl control)
         {
             if (!ISPPTX())
             {
@@ -262,8 +262,8 @@ namespace AlroNex
         /// <summary>
         /// 关于我们窗体
         /// </summary>
-        /// <param name="conrol"></param>
-        public void aboutButton_Click(Microsoft.Office.Core.IRibbonControl conrol)
+        /// <param name="control"></param>
+        public void aboutButton_Click(Microsoft.Office.Core.IRibbonControl control)
         {
             if (!ISPPTX())
             {
@@ -281,22 +281,22 @@ namespace AlroNex
         /// lesson, every other control is shown and those two are hidden. Any control id not listed
         /// follows the start button's rule.
         /// </summary>
-        public bool GetVisible(Microsoft.Office.Core.IRibbonControl conrol)
+        public bool GetVisible(Microsoft.Office.Core.IRibbonControl control)
         {
             bool isStart = false;
             if (Globals.ThisAddIn.teachingid != 0)
             {
                 isStart = true;
             }
-            if (conrol.Id.Equals("startButton"))
+            if (control.Id.Equals("startButton"))
             {
                 return !isStart;
             }
-            else if (conrol.Id.Equals("continueButton"))
+            else if (control.Id.Equals("continueButton"))
             {
                 return isStart;
             }
-            else if (conrol.Id.Equals("closeButton"))
+            else if (control.Id.Equals("closeButton"))
             {
                 return isStart;
             }
@@ -332,8 +332,8 @@ namespace AlroNex
         /// <summary>
         /// 添加填空题
         /// </summary>
-        /// <param name="conrol"></param>
-        public void blankButton_Click(Microsoft.Office.Core.IRibbonControl conrol)
+        /// <param name="control"></param>
+        public void blankButton_Click(Microsoft.Office.Core.IRibbonControl control)
         {
             if (!ISPPTX())
             {
@@ -356,8 +356,8 @@ namespace AlroNex
         /// <summary>
         /// 添加问答题
         /// </summary>
-        /// <param name="conrol"></param>
-        public void wendaButton_Click(Microsoft.Office.Core.IRibbonControl conrol)
+        /// <param name="control"></param>
+        public void wendaButton_Click(Microsoft.Office.Core.IRibbonControl control)
         {
             if (!ISPPTX())
             {
@@ -378,8 +378,8 @@ namespace AlroNex
         /// <summary>
         /// 添加列举题
         /// </summary>
-        /// <param name="conrol"></param>
-        public void liejuButton_Click(Microsoft.Office.Core.IRibbonControl conrol)
+        /// <param name="control"></param>
+        public void liejuButton_Click(Microsoft.Office.Core.IRibbonControl control)
         {
             if (!ISPPTX())
             {
@@ -400,8 +400,8 @@ namespace AlroNex
         /// <summary>
         /// 创建单选题事件
         /// </summary>
-        /// <param name="conrol"></param>
-        public void selectButton_Click(Microsoft.Office.Core.IRibbonControl conrol)
+        /// <param name="control"></param>
+        public void selectButton_Click(Microsoft.Office.Core.IRibbonControl control)
         {
             if (!ISPPTX())
             {
@@ -422,8 +422,8 @@ namespace AlroNex
         /// <summary>
         /// 创建多选题事件
         /// </summary>
-        /// <param name="conrol"></param>
-        public void mSelectButton_Click(Microsoft.Office.Core.IRibbonControl conrol)
+        /// <param name="control"></param>
+        public void mSelectButton_Click(Microsoft.Office.Core.IRibbonControl control)
         {
             if (!ISPPTX())
             {
@@ -444,8 +444,8 @@ namespace AlroNex
         /// <summary>
         /// 登录事件消息
         /// </summary>
-        /// <param name="conrol"></param>
-        public void login_Click(Microsoft.Office.Core.IRibbonControl conrol)
+        /// <param name="control"></param>
+        public void login_Click(Microsoft.Office.Core.IRibbonControl control)
         {
             // A running lesson takes priority over everything else, so the login button shows
             // class information before the .pptx check or the login state are looked at.
@@ -501,8 +501,8 @@ namespace AlroNex
         /// <summary>
         /// 开始教学按钮事件
         /// </summary>
-        /// <param name="conrol"></param>
-        public void startButton_Click(Microsoft.Office.Core.IRibbonControl conrol)
+        /// <param name="control"></param>
+        public void startButton_Click(Microsoft.Office.Core.IRibbonControl control)
         {
             if (!ISPPTX())
             {
@@ -525,7 +525,7 @@ namespace AlroNex
         /// Resuming checks only the file type, not the login. The button is visible only while
         /// teachingid is non-zero.
         /// </summary>
-        public void continueButton_Click(Microsoft.Office.Core.IRibbonControl conrol)
+        public void continueButton_Click(Microsoft.Office.Core.IRibbonControl control)
         {
             if (!ISPPTX())
             {
@@ -540,7 +540,7 @@ namespace AlroNex
         /// Ending a lesson asks for confirmation first. All the work happens in the callbacks,
         /// after the teacher agrees.
         /// </summary>
-        public void closeButton_Click(Microsoft.Office.Core.IRibbonControl conrol)
+        public void closeButton_Click(Microsoft.Office.Core.IRibbonControl control)
         {
             if (!ISPPTX())
             {
@@ -622,8 +622,8 @@ namespace AlroNex
         /// <summary>
         /// 转化测试按钮回调事件
         /// </summary>
-        /// <param name="conrol"></param>
-        public void testButton_Click(Microsoft.Office.Core.IRibbonControl conrol)
+        /// <param name="control"></param>
+        public void testButton_Click(Microsoft.Office.Core.IRibbonControl control)
         {
 
             if (!ISPPTX())
@@ -647,8 +647,8 @@ namespace AlroNex
         /// <summary>
         /// 删除所有题目
         /// </summary>
-        /// <param name="conrol"></param>
-        public void testSingleButton_Click(Microsoft.Office.Core.IRibbonControl conrol)
+        /// <param name="control"></param>
+        public void testSingleButton_Click(Microsoft.Office.Core.IRibbonControl control)
         {
             // This removes every question from the presentation straight away, with no
             // confirmation and no check of file type or lesson state.
@@ -658,8 +658,8 @@ namespace AlroNex
         /// <summary>
         /// 将题目数据写入日志文件
         /// </summary>
-        /// <param name="conrol"></param>
-        public void showQuestionButton_Click(Microsoft.Office.Core.IRibbonControl conrol)
+        /// <param name="control"></param>
+        public void showQuestionButton_Click(Microsoft.Office.Core.IRibbonControl control)
         {
             // All questions are serialized to JSON and written to a single log file under
             // baselogpath.
@@ -685,8 +685,8 @@ namespace AlroNex
         /// <summary>
         /// 清除缓存文件
         /// </summary>
-        /// <param name="conrol"></param>
-        public void cacheButton_Click(Microsoft.Office.Core.IRibbonControl conrol)
+        /// <param name="control"></param>
+        public void cacheButton_Click(Microsoft.Office.Core.IRibbonControl control)
         {
             // Everything under basefilepath is deleted, files and subfolders alike. The first
             // failure, for example a locked file, ends the loop silently and leaves the remaining

@@ -47,11 +47,11 @@ namespace AlroNex.Controls
             InitializeComponent();
             ParentWindow = window;
             // Prefills the phone number and avatar only when a remembered number is stored.
-            string remembertel = XmlSystem.GetRemenberTel();
+            string remembertel = XmlSystem.GetRememberTel();
             if (!StringUtil.IsBlank(remembertel))
             {
                 Tel.Text = remembertel;
-                RememeberTel.IsChecked = true;
+                RememberTel.IsChecked = true;
                 this.ShowHeader(remembertel);
             }
             versionlabel.Content = "V" + ApiConstant.VERSION;
@@ -213,10 +213,10 @@ namespace AlroNex.Controls
                 // This depends only on the checkbox, not on the login result. It runs for every
                 // attempt that passes the blank checks. Unchecking stores an empty number, so the
                 // next start shows no prefill.
-                if (this.RememeberTel.IsChecked == true)
-                    XmlSystem.SaveRemenberTel(tel);
+                if (this.RememberTel.IsChecked == true)
+                    XmlSystem.SaveRememberTel(tel);
                 else
-                    XmlSystem.SaveRemenberTel("");
+                    XmlSystem.SaveRememberTel("");
             }
             catch (Exception ex)
             {
@@ -224,7 +224,7 @@ namespace AlroNex.Controls
             }
         }
 
-        private void toRegist(object sender, MouseButtonEventArgs e)
+        private void toRegister(object sender, MouseButtonEventArgs e)
         {
             Process.Start(ApiConstant.WEB_URL + "#/login");
         }

@@ -47,7 +47,7 @@ namespace AlroNex.Data
         /// Takes the Tel from the deck first. A blank result falls back to the first line of
         /// account.txt under baseuserpath.
         /// </summary>
-        public static string GetRemenberTel()
+        public static string GetRememberTel()
         {
             string tel = null;
             try
@@ -92,7 +92,7 @@ namespace AlroNex.Data
         /// <summary>
         /// Updates Tel on any existing SystemInfo node, then always overwrites account.txt.
         /// </summary>
-        public static void SaveRemenberTel(String tel)
+        public static void SaveRememberTel(String tel)
         {
             try
             {

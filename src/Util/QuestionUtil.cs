@@ -143,14 +143,14 @@ namespace AlroNex.Util
         {
             try
             {
-                string[] spliteStrings = Regex.Split(text, ApiConstant.IMAGE_STRING_SPLIT, RegexOptions.IgnoreCase);
+                string[] splitStrings = Regex.Split(text, ApiConstant.IMAGE_STRING_SPLIT, RegexOptions.IgnoreCase);
                 FlowDocument flow = richTextBox.Document;
                 Paragraph paragraph = flow.Blocks.ElementAt(0) as Paragraph;
-                for (int i = 0; i < spliteStrings.Count(); i++)
+                for (int i = 0; i < splitStrings.Count(); i++)
                 {
                     if (i % 2 == 0)
                     {
-                        paragraph.Inlines.Add(new Run(spliteStrings[i]));
+                        paragraph.Inlines.Add(new Run(splitStrings[i]));
                     }else
                     {
                         // The cache file name joins questionid, type and the part index. For
@@ -161,7 +161,7 @@ namespace AlroNex.Util
                         {
                             System.IO.FileStream fs = new System.IO.FileStream(filepath, System.IO.FileMode.OpenOrCreate);
                             System.IO.BinaryWriter bw = new System.IO.BinaryWriter(fs);
-                            string base64string = spliteStrings[i];
+                            string base64string = splitStrings[i];
                             var imageBytes = Convert.FromBase64String(base64string);
                             bw.Write(imageBytes);
                             bw.Close();
@@ -204,13 +204,13 @@ namespace AlroNex.Util
         {
             try
             {
-                string[] spliteStrings = Regex.Split(questionContent, ApiConstant.IMAGE_STRING_SPLIT, RegexOptions.IgnoreCase);
+                string[] splitStrings = Regex.Split(questionContent, ApiConstant.IMAGE_STRING_SPLIT, RegexOptions.IgnoreCase);
                 String partContent = "";
-                for (int i = 0; i < spliteStrings.Count(); i++)
+                for (int i = 0; i < splitStrings.Count(); i++)
                 {
                     if (i % 2 != 0)
                     {
-                        string src = spliteStrings[i];
+                        string src = splitStrings[i];
                         byte[] bt;
                         using (System.IO.Stream stream = System.IO.File.OpenRead(src))
                         {
@@ -223,7 +223,7 @@ namespace AlroNex.Util
                     }
                     else
                     {
-                        partContent += spliteStrings[i];
+                        partContent += splitStrings[i];
                     }
                 }
                 return partContent;
@@ -241,13 +241,13 @@ namespace AlroNex.Util
             try
             {
                 var array = JArray.Parse(options);
-                List<QuestionOption> opionList =array.ToObject<List<QuestionOption>>();
+                List<QuestionOption> optionList =array.ToObject<List<QuestionOption>>();
                 List<QuestionOptionCtrl> questionOptions = new List<QuestionOptionCtrl>();
-                foreach (var option in opionList)
+                foreach (var option in optionList)
                 {
                     // Every option control is given the optionindex of the last option in the
                     // list, so the list order decides that value.
-                    QuestionOptionCtrl optionCtrl = new QuestionOptionCtrl(option, parentctrl, opionList.Last().optionindex);
+                    QuestionOptionCtrl optionCtrl = new QuestionOptionCtrl(option, parentctrl, optionList.Last().optionindex);
                     questionOptions.Add(optionCtrl);
                 }
                 foreach (var optionCtrl in questionOptions)
@@ -267,11 +267,11 @@ namespace AlroNex.Util
             try
             {
                 var array = JArray.Parse(options);
-                List<QuestionOption> opionList = array.ToObject<List<QuestionOption>>();
+                List<QuestionOption> optionList = array.ToObject<List<QuestionOption>>();
                 List<QuestionOptionCtrl> questionOptions = new List<QuestionOptionCtrl>();
-                foreach (var option in opionList)
+                foreach (var option in optionList)
                 {
-                    QuestionOptionCtrl optionCtrl = new QuestionOptionCtrl(option, parentctrl, opionList.Last().optionindex);
+                    QuestionOptionCtrl optionCtrl = new QuestionOptionCtrl(option, parentctrl, optionList.Last().optionindex);
                     questionOptions.Add(optionCtrl);
                 }
                 foreach (var optionCtrl in questionOptions)
@@ -305,8 +305,8 @@ namespace AlroNex.Util
         internal static List<QuestionOption> StringToOptions(string options)
         {
             var array = JArray.Parse(options);
-            List<QuestionOption> opionList = array.ToObject<List<QuestionOption>>();
-            return opionList;
+            List<QuestionOption> optionList = array.ToObject<List<QuestionOption>>();
+            return optionList;
         }
 
         public static void GetContentImage(System.Windows.Controls.TextBlock block, string text, int type,string questionid)
@@ -317,13 +317,13 @@ namespace AlroNex.Util
                 {
                     // For type 1, each marked blank (odd part) is replaced by "____" before the
                     // images are handled, so the answers are not shown.
-                    string[] blankSplites = Regex.Split(text, ApiConstant.RIGHT_ANSWER_STRING_SPLIT_BLANK, RegexOptions.IgnoreCase);
+                    string[] blankSplits = Regex.Split(text, ApiConstant.RIGHT_ANSWER_STRING_SPLIT_BLANK, RegexOptions.IgnoreCase);
                     string replaceStr = "";
-                    for (int i = 0; i < blankSplites.Count(); i++)
+                    for (int i = 0; i < blankSplits.Count(); i++)
                     {
                         if (i % 2 == 0)
                         {
-                            replaceStr += blankSplites[i];
+                            replaceStr += blankSplits[i];
                         }
                         else
                         {
@@ -332,13 +332,13 @@ namespace AlroNex.Util
                     }
                      text = replaceStr;
                 }
-                string[] spliteStrings = Regex.Split(text, ApiConstant.IMAGE_STRING_SPLIT, RegexOptions.IgnoreCase);
-                for (int i = 0; i < spliteStrings.Count(); i ++)
+                string[] splitStrings = Regex.Split(text, ApiConstant.IMAGE_STRING_SPLIT, RegexOptions.IgnoreCase);
+                for (int i = 0; i < splitStrings.Count(); i ++)
                 {
                    
                     if (i % 2 == 0)
                     {
-                        block.Inlines.Add(new Run(spliteStrings[i]
+                        block.Inlines.Add(new Run(splitStrings[i]
                             ));
                     }
                     else
@@ -348,7 +348,7 @@ namespace AlroNex.Util
                         {
                             System.IO.FileStream fs = new System.IO.FileStream(filepath, System.IO.FileMode.OpenOrCreate);
                             System.IO.BinaryWriter bw = new System.IO.BinaryWriter(fs);
-                            string base64string = spliteStrings[i];
+                            string base64string = splitStrings[i];
                             var imageBytes = Convert.FromBase64String(base64string);
                             bw.Write(imageBytes);
                             bw.Close();

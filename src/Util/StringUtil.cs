@@ -49,9 +49,9 @@ namespace AlroNex.Util
             {
                 return null;
             }
-            var arry = JArray.Parse(str);
+            var array = JArray.Parse(str);
             List<String> list = new List<string>();
-            foreach(string instr in arry)
+            foreach(string instr in array)
             {
                 String temp = instr;
                 list.Add(temp);

@@ -33,9 +33,9 @@ namespace AlroNex.Util
         /// </summary>
         /// <param name="url">请求URL</param>
         /// <param name="parameters">请求参数</param>
-        /// <param name="filePathes">上传文件路径列表(格式:name=Path)</param>
+        /// <param name="filePaths">上传文件路径列表(格式:name=Path)</param>
         /// <param name="charset">编码格式</param>
-        public async Task<string> DoPostWithFile(string url, Dictionary<string, string> parameters, Dictionary<string, string> filePathes, string charset)
+        public async Task<string> DoPostWithFile(string url, Dictionary<string, string> parameters, Dictionary<string, string> filePaths, string charset)
         {
             var handler = new HttpClientHandler()
             {
@@ -48,7 +48,7 @@ namespace AlroNex.Util
                 MultipartFormDataContent content = new MultipartFormDataContent("----WebKitFormBoundary----");
                 // The file parts are added before the plain fields, so they come first in the
                 // request body.
-                content = this.GetFileContent(filePathes, content);
+                content = this.GetFileContent(filePaths, content);
                 content = this.GetFormDataContent(parameters, content);
 
                 var response = await http.PostAsync(url, content);

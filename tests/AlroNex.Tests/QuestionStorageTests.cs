@@ -106,22 +106,22 @@ namespace AlroNex.Tests
             try
             {
                 // No SystemInfo in the deck yet: only the file keeps the number.
-                XmlSystem.SaveRemenberTel("13800000001");
-                Assert.Equal("13800000001", XmlSystem.GetRemenberTel());
+                XmlSystem.SaveRememberTel("13800000001");
+                Assert.Equal("13800000001", XmlSystem.GetRememberTel());
                 Assert.Null(XmlSystem.GetFileId());
 
                 XmlSystem.SaveFileId("file-6");
                 XmlSystem.SaveFileId("file-7");
-                XmlSystem.SaveRemenberTel("13800000002");
+                XmlSystem.SaveRememberTel("13800000002");
                 // A deck without SystemInfo reads the first line of account.txt, which holds the last number saved.
                 TestHost.OpenDeck();
-                Assert.Equal("13800000002", XmlSystem.GetRemenberTel());
+                Assert.Equal("13800000002", XmlSystem.GetRememberTel());
                 File.WriteAllText(account, "");
-                Assert.Null(XmlSystem.GetRemenberTel());
+                Assert.Null(XmlSystem.GetRememberTel());
 
                 // The deck that has a SystemInfo node keeps its own number, whatever the file holds.
                 TestHost.Application.ActivePresentation = deck;
-                Assert.Equal(new[] { "file-7", "13800000002" }, new[] { XmlSystem.GetFileId(), XmlSystem.GetRemenberTel() });
+                Assert.Equal(new[] { "file-7", "13800000002" }, new[] { XmlSystem.GetFileId(), XmlSystem.GetRememberTel() });
 
                 // A root-namespace part without the data root: the FileId goes into a new part and is found there.
                 TestHost.OpenDeck().CustomXMLParts.Add("<Other xmlns=\"" + XmlConstant.RootNameSpace + "\"/>");

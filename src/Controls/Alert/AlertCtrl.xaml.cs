@@ -13,13 +13,13 @@ namespace AlroNex.Controls.Alert
     public partial class AlertCtrl : UserControl
     {
         public AlertWindow ParentWindow = null;
-        public ConfirmDelegate comfirmDelegate = null;
+        public ConfirmDelegate confirmDelegate = null;
         public AlertCtrl()
         {
             InitializeComponent();
         }
 
-        public AlertCtrl(AlertWindow ParentWindow,int type,string message,ConfirmDelegate comfirmDelegate)
+        public AlertCtrl(AlertWindow ParentWindow,int type,string message,ConfirmDelegate confirmDelegate)
         {
             // Errors are logged rather than thrown, so the control can still be returned half set
             // up.
@@ -39,7 +39,7 @@ namespace AlroNex.Controls.Alert
                     cancelButton.Visibility = Visibility.Visible;
                 }
                 label.Content = message;
-                this.comfirmDelegate = comfirmDelegate;
+                this.confirmDelegate = confirmDelegate;
             }
             catch (Exception ex)
             {
@@ -54,7 +54,7 @@ namespace AlroNex.Controls.Alert
             {
                 // The callback runs before Close, so if it throws, the window stays open and the
                 // error is only logged.
-                comfirmDelegate(false);
+                confirmDelegate(false);
                 ParentWindow.Close();
             }
             catch (Exception ex)
@@ -68,7 +68,7 @@ namespace AlroNex.Controls.Alert
         {
             try
             {
-                comfirmDelegate(true);
+                confirmDelegate(true);
                 ParentWindow.Close();
             }
             catch (Exception ex)

@@ -377,15 +377,15 @@ namespace AlroNex.Controls.Prepare
                     this.mselectquestion.QuestionContent = QuestionUtil.GetRealContent(rtbcontent);
                 }
 
-                string aracontent = QuestionUtil.GetRichTextBoxContent(this.AnalysisBox);
+                string analysiscontent = QuestionUtil.GetRichTextBoxContent(this.AnalysisBox);
                 // An empty analysis is saved as "无" rather than an empty string.
-                if (StringUtil.IsBlank(aracontent))
+                if (StringUtil.IsBlank(analysiscontent))
                 {
                     this.mselectquestion.Analysis = "无";
                 }
                 else
                 {
-                    this.mselectquestion.Analysis = QuestionUtil.GetRealContent(aracontent);
+                    this.mselectquestion.Analysis = QuestionUtil.GetRealContent(analysiscontent);
                 }
 
                 var optionlist = new List<QuestionOption> { };

@@ -398,12 +398,12 @@ namespace AlroNex.Controls.Prepare
                 {
                     selectquestion.QuestionContent = QuestionUtil.GetRealContent(content);
                 }
-                String anlysis = QuestionUtil.GetRichTextBoxContent(AnalysisBox);
+                String analysis = QuestionUtil.GetRichTextBoxContent(AnalysisBox);
                 // A blank analysis is saved as "无" rather than left empty.
-                if (StringUtil.IsBlank(anlysis)) selectquestion.Analysis = "无";
+                if (StringUtil.IsBlank(analysis)) selectquestion.Analysis = "无";
                 else
                 {
-                    selectquestion.Analysis = QuestionUtil.GetRealContent(anlysis);
+                    selectquestion.Analysis = QuestionUtil.GetRealContent(analysis);
                 }
                 List<QuestionOption> optionlist = new List<QuestionOption>();
                 string rightanswerindex = "";

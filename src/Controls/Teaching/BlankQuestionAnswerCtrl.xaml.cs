@@ -38,25 +38,25 @@ namespace AlroNex.Controls.Teaching
             {
                 //主要属性，类型分数
                 string qtitle = this.inquestion.Ranking + "." + QuestionUtil.GetQuestionType(inquestion.QuestionType) + "（" + inquestion.Score + "分）";
-                this.questiontypelable.Content = qtitle;
+                this.questiontypelabel.Content = qtitle;
 
                 //显示描述
                 if (inquestion.AnswerTimeLimit == 0)
                 {
-                    this.answertimelimitlable.Content = "答题限时：不限时";
+                    this.answertimelimitlabel.Content = "答题限时：不限时";
                 }
                 else
                 {
-                    this.answertimelimitlable.Content = "答题限时：" + inquestion.AnswerTimeLimit;
+                    this.answertimelimitlabel.Content = "答题限时：" + inquestion.AnswerTimeLimit;
                 }
                 // A minimum answer time of 0 is shown as not set.
                 if (inquestion.MinAnswerTime != 0)
                 {
-                    this.minanswertimelable.Content = "最少答题时间：" + inquestion.MinAnswerTime;
+                    this.minanswertimelabel.Content = "最少答题时间：" + inquestion.MinAnswerTime;
                 }
                 else
                 {
-                    this.minanswertimelable.Content = "最少答题时间：未设置";
+                    this.minanswertimelabel.Content = "最少答题时间：未设置";
                 }
                 // The correct answer and explanation appear only once this question's id is in
                 // SendAnswerSet; until then both text blocks stay empty.

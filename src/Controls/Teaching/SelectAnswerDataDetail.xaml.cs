@@ -44,7 +44,7 @@ namespace AlroNex.Controls.Teaching
             this.OptionIndexButton.Content = data.answercontent;
             this.studentcountlabel.Content = data.studentcount + "人";
             // optionrate is a fraction, so 0.25 shows as "25%".
-            this.persentlabel.Content = data.optionrate * 100 + "%";
+            this.percentlabel.Content = data.optionrate * 100 + "%";
             if (questiontype == 1)
             {
                
@@ -54,9 +54,9 @@ namespace AlroNex.Controls.Teaching
               
                 this.ToolTip = data.datashow;
             }
-            // The bar is 700 wide to match precessbutton behind it, so a rate of 0.25 fills 175
+            // The bar is 700 wide to match progressbutton behind it, so a rate of 0.25 fills 175
             // units. A rate above 1 would overrun the track.
-            this.persentbutton.Width = data.optionrate * 700;
+            this.percentbutton.Width = data.optionrate * 700;
             currentdata = data;
         }
         /// <summary>
@@ -97,13 +97,13 @@ namespace AlroNex.Controls.Teaching
                     if (data == null)
                     {
                         this.studentcountlabel.Content = "0人";
-                        this.persentlabel.Content = "0%";
-                        this.persentbutton.Width = 0;
+                        this.percentlabel.Content = "0%";
+                        this.percentbutton.Width = 0;
                     }
                     else {
                         this.studentcountlabel.Content = data.studentcount + "人";
-                        this.persentlabel.Content = data.optionrate * 100 + "%";
-                        this.persentbutton.Width = data.optionrate * 700;
+                        this.percentlabel.Content = data.optionrate * 100 + "%";
+                        this.percentbutton.Width = data.optionrate * 700;
                     }
                     this.OptionIndexButton.Content = currentoption.optionindex;
                     this.OptionContent.Content = currentoption.optioncontent;

@@ -42,26 +42,26 @@ namespace AlroNex.Controls.Teaching
             {
                 //题型,限时,结束时间
                 string questiontype = inquestion.Ranking + "." + QuestionUtil.GetQuestionType(inquestion.QuestionType) + "（" + inquestion.Score + "分）";
-                questiontypelable.Content = questiontype;
+                questiontypelabel.Content = questiontype;
 
                 // A limit of 0 means no time limit.
                 if (inquestion.AnswerTimeLimit == 0)
                 {
-                    answertimelimitlable.Content = "答题限时：不限时";
+                    answertimelimitlabel.Content = "答题限时：不限时";
                 }
                 else
                 {
-                    answertimelimitlable.Content = "答题限时：" + inquestion.AnswerTimeLimit;
+                    answertimelimitlabel.Content = "答题限时：" + inquestion.AnswerTimeLimit;
                 }
 
                 // 0 means no minimum answer time was set.
                 if (inquestion.MinAnswerTime != 0)
                 {
-                    minanswertimelable.Content = "最少答题时间：" + inquestion.MinAnswerTime;
+                    minanswertimelabel.Content = "最少答题时间：" + inquestion.MinAnswerTime;
                 }
                 else
                 {
-                    minanswertimelable.Content = "最少答题时间：未设置";
+                    minanswertimelabel.Content = "最少答题时间：未设置";
                 }
 
                 //解析

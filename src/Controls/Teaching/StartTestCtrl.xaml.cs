@@ -181,10 +181,10 @@ namespace AlroNex.Controls.Teaching
         /// </summary>
         private void courselistBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            int couserid= Convert.ToInt32(courselistBox.SelectedValue);
+            int courseid= Convert.ToInt32(courselistBox.SelectedValue);
             foreach (Course item in courselist)
             {
-                if (item.courseid == couserid)
+                if (item.courseid == courseid)
                 {
                     classlist = item.classlist;
                     classlistBox.ItemsSource = item.classlist;

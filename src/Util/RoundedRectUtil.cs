@@ -5,7 +5,7 @@ using System.Windows.Forms;
 
 namespace AlroNex.Util
 {
-    public class RoudedRectUtil
+    public class RoundedRectUtil
     {
         /// <summary>
         /// The radius argument is used as the corner arc's full width and height. For example,
