@@ -289,8 +289,7 @@ namespace AlroNex.Controls
         /// </summary>
         private void Tel_LostFocus(object sender, RoutedEventArgs e)
         {
-            string text = this.Tel.Text;
-            this.ShowHeader(text);
+            this.ShowHeader(this.Tel.Text);
         }
 
         /// <summary>

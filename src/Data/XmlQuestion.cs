@@ -313,7 +313,6 @@ namespace AlroNex.Data
             try
             {
                 Presentation activePresentation = Globals.ThisAddIn.Application.ActivePresentation;
-                List<TeachingQuestion> teachingQuestions = new List<TeachingQuestion>();
                 CustomXMLParts customXMLParts = activePresentation.CustomXMLParts.SelectByNamespace(XmlConstant.RootNameSpace);
                 int count = 0;
                 foreach (CustomXMLPart item in customXMLParts)
@@ -357,7 +356,6 @@ namespace AlroNex.Data
             try
             {
                 Presentation activePresentation = Globals.ThisAddIn.Application.ActivePresentation;
-                List<TeachingQuestion> teachingQuestions = new List<TeachingQuestion>();
                 CustomXMLParts customXMLParts = activePresentation.CustomXMLParts.SelectByNamespace(XmlConstant.RootNameSpace);
                 int count = 0;
                 foreach (CustomXMLPart item in customXMLParts)

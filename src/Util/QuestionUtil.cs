@@ -304,9 +304,7 @@ namespace AlroNex.Util
         }
         internal static List<QuestionOption> StringToOptions(string options)
         {
-            var array = JArray.Parse(options);
-            List<QuestionOption> optionList = array.ToObject<List<QuestionOption>>();
-            return optionList;
+            return JArray.Parse(options).ToObject<List<QuestionOption>>();
         }
 
         public static void GetContentImage(System.Windows.Controls.TextBlock block, string text, int type,string questionid)

@@ -26,8 +26,7 @@ namespace AlroNex.Util
             // Accepts only digit strings with no leading zero and no sign: "12" passes, but "012",
             // "0" and "+5" fail.
             Regex regex = new Regex("^[1-9]{1}\\d*$");
-            bool isMatch = regex.IsMatch(str);
-            return isMatch;
+            return regex.IsMatch(str);
         }
         public static bool IsInt(string str)
         {
@@ -35,8 +34,7 @@ namespace AlroNex.Util
             // and "00" are rejected. There is no range check, so values too large for int still
             // match.
             Regex regex = new Regex("^[-]?[1-9]{1}\\d*$|^[0]{1}$");
-            bool isMatch = regex.IsMatch(str);
-            return isMatch;
+            return regex.IsMatch(str);
         }
 
         /// <summary>
@@ -53,8 +51,7 @@ namespace AlroNex.Util
             List<String> list = new List<string>();
             foreach(string instr in array)
             {
-                String temp = instr;
-                list.Add(temp);
+                list.Add(instr);
             }
             return list;
         }

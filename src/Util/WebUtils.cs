@@ -133,7 +133,7 @@ namespace AlroNex.Util
             foreach (var key in collection.Keys)
             {
                 // The key is wrapped in quotes so it is used as the part's quoted name.
-                content.Add(new StringContent(collection[key]), string.Format("{0}", "\"" + key + "\""));
+                content.Add(new StringContent(collection[key]), "\"" + key + "\"");
             }
 
             return content;
@@ -145,7 +145,7 @@ namespace AlroNex.Util
             MultipartFormDataContent content = new MultipartFormDataContent();
             foreach (var key in collection.Keys)
             {
-                content.Add(new StringContent(collection[key]), string.Format("{0}", "\"" + key + "\""));
+                content.Add(new StringContent(collection[key]), "\"" + key + "\"");
             }
             return content;
         }

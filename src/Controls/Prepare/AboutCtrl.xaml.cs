@@ -38,8 +38,7 @@ namespace AlroNex.Controls.Prepare
                     {
                         try
                         {
-                            WebUtils weburils = new WebUtils();
-                            weburils.DoLoadFile(((Globals.ThisAddIn.islocal == true) ? (ApiConstant.DOLOAD_URL_LOCAL + "?fileid=" + versioncode) : (ApiConstant.DOLOAD_URL + "?fileid=" + versioncode)), versioncode);
+                            new WebUtils().DoLoadFile(((Globals.ThisAddIn.islocal == true) ? (ApiConstant.DOLOAD_URL_LOCAL + "?fileid=" + versioncode) : (ApiConstant.DOLOAD_URL + "?fileid=" + versioncode)), versioncode);
                             Globals.ThisAddIn.versioncode = versioncode;
                         }
                         catch (Exception e)
@@ -67,7 +66,7 @@ namespace AlroNex.Controls.Prepare
                 AlertWindow alertwindow = new AlertWindow(1, "升级插件结束后请重启POWERPOINT", (ifconfirm) => {
                     if (ifconfirm)
                     {
-                        System.Diagnostics.Process proc = System.Diagnostics.Process.Start(tempfile);
+                        System.Diagnostics.Process.Start(tempfile);
                     }
                 });
                 alertwindow.ShowDialog();

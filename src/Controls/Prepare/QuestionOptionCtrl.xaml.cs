@@ -276,8 +276,7 @@ namespace AlroNex.Controls.Prepare
             // current text without any explicit save.
             if (this.isInit == true)
             {
-                string optioncontent = OptionContent.Text;
-                this.option.optioncontent = optioncontent;
+                this.option.optioncontent = OptionContent.Text;
             }
             
         }

@@ -14,15 +14,15 @@ namespace AlroNex.Controls.Teaching
         /// Used by the option button when the option is correct and showright is set: fill and
         /// border of the button.
         /// </summary>
-        System.Windows.Media.Color color = System.Windows.Media.Color.FromRgb((byte)28, (byte)118, (byte)229);
+        System.Windows.Media.Color color = System.Windows.Media.Color.FromRgb(28, 118, 229);
         /// <summary>
         /// Border of the option button when it is not highlighted as correct.
         /// </summary>
-        System.Windows.Media.Color color2 = System.Windows.Media.Color.FromRgb((byte)136, (byte)143, (byte)142);
+        System.Windows.Media.Color color2 = System.Windows.Media.Color.FromRgb(136, 143, 142);
 
-        System.Windows.Media.Color color3 = System.Windows.Media.Color.FromRgb((byte)255, (byte)255, (byte)255);
+        System.Windows.Media.Color color3 = System.Windows.Media.Color.FromRgb(255, 255, 255);
 
-        System.Windows.Media.Color color4 = System.Windows.Media.Color.FromRgb((byte)0, (byte)0, (byte)0);
+        System.Windows.Media.Color color4 = System.Windows.Media.Color.FromRgb(0, 0, 0);
         public AlroNex.Entity.OptionData currentdata = new Entity.OptionData();
         /// <summary>
         /// Parameterless constructor leaves the labels at their XAML defaults and currentdata as an
@@ -107,9 +107,7 @@ namespace AlroNex.Controls.Teaching
                     }
                     this.OptionIndexButton.Content = currentoption.optionindex;
                     this.OptionContent.Content = currentoption.optioncontent;
-                    // Non-short-circuit AND; both operands are plain bools, so the result matches
-                    // &&.
-                    if (currentoption.isright & showright)
+                    if (currentoption.isright && showright)
                     {
                         OptionIndexButton.Foreground = new System.Windows.Media.SolidColorBrush(color3);
                         OptionIndexButton.Background = new System.Windows.Media.SolidColorBrush(color);

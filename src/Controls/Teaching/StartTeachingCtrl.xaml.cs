@@ -15,9 +15,9 @@ namespace AlroNex.Controls.Teaching
         /// <summary>
         /// The accent colour marks the active link button; color2 greys the inactive one.
         /// </summary>
-        System.Windows.Media.Color color = System.Windows.Media.Color.FromRgb((byte)28, (byte)118, (byte)229);
-        System.Windows.Media.Color color2 = System.Windows.Media.Color.FromRgb((byte)136, (byte)143, (byte)142);
-        System.Windows.Media.Color color3 = System.Windows.Media.Color.FromRgb((byte)255, (byte)255, (byte)255);
+        System.Windows.Media.Color color = System.Windows.Media.Color.FromRgb(28, 118, 229);
+        System.Windows.Media.Color color2 = System.Windows.Media.Color.FromRgb(136, 143, 142);
+        System.Windows.Media.Color color3 = System.Windows.Media.Color.FromRgb(255, 255, 255);
 
         public AlroNex.Windows.Teaching.StartTeachingWindow parentWindow;
         /// <summary>

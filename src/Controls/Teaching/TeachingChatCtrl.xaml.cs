@@ -145,13 +145,11 @@ namespace AlroNex.Controls.Teaching
                         // others use the student's.
                         if (item.userid != Globals.ThisAddIn.userid)
                         {
-                            StudentChatDetailCtrl scdc = new StudentChatDetailCtrl(item);
-                            talkListBox.Items.Add(scdc);
+                            talkListBox.Items.Add(new StudentChatDetailCtrl(item));
                         }
                         else
                         {
-                            TeachingChatDetail scdc = new TeachingChatDetail(item);
-                            talkListBox.Items.Add(scdc);
+                            talkListBox.Items.Add(new TeachingChatDetail(item));
                         }
                     }
                     // Selects the last message and scrolls to it, so the newest reply is visible.

@@ -116,7 +116,6 @@ namespace AlroNex.Controls.Teaching
             if (isinit)
             {
                 CheckBox box = sender as CheckBox;
-                string name = box.Name;
                 // Setting true on a box that is already checked raises no second Checked event, so
                 // this does not recurse.
                 box.IsChecked = true;
