@@ -36,7 +36,7 @@ namespace AlroNex.Data
             }
             catch (Exception e)
             {
-                Adapter.ErrorAdapter.saveerror("error", "XmlQueston.cs", e.Message, e.StackTrace);
+                Adapter.ErrorAdapter.saveerror("error", "XmlQuestion.cs", e.Message, e.StackTrace);
                 return -1;
             }
         }
@@ -130,7 +130,7 @@ namespace AlroNex.Data
             }
             catch (Exception e)
             {
-                Adapter.ErrorAdapter.saveerror("error", "XmlQueston.cs", e.Message, e.StackTrace);
+                Adapter.ErrorAdapter.saveerror("error", "XmlQuestion.cs", e.Message, e.StackTrace);
             }
         }
 
@@ -160,7 +160,7 @@ namespace AlroNex.Data
             }
             catch(Exception e)
             {
-                Adapter.ErrorAdapter.saveerror("error", "XmlQueston.cs", e.Message, e.StackTrace);
+                Adapter.ErrorAdapter.saveerror("error", "XmlQuestion.cs", e.Message, e.StackTrace);
                 return null;
             }
             
@@ -191,7 +191,7 @@ namespace AlroNex.Data
             }
             catch (Exception e)
             {
-                Adapter.ErrorAdapter.saveerror("error", "XmlQueston.cs", e.Message, e.StackTrace);
+                Adapter.ErrorAdapter.saveerror("error", "XmlQuestion.cs", e.Message, e.StackTrace);
                 return null;
             }
         }
@@ -217,7 +217,7 @@ namespace AlroNex.Data
             }
             catch (Exception e)
             {
-                Adapter.ErrorAdapter.saveerror("error", "XmlQueston.cs", e.Message, e.StackTrace);
+                Adapter.ErrorAdapter.saveerror("error", "XmlQuestion.cs", e.Message, e.StackTrace);
             }
         }
         
@@ -248,7 +248,7 @@ namespace AlroNex.Data
             }
             catch (Exception e)
             {
-                Adapter.ErrorAdapter.saveerror("error", "XmlQueston.cs", e.Message, e.StackTrace);
+                Adapter.ErrorAdapter.saveerror("error", "XmlQuestion.cs", e.Message, e.StackTrace);
                 return null;
             }
         }
@@ -273,7 +273,7 @@ namespace AlroNex.Data
             }
             catch (Exception e)
             {
-                Adapter.ErrorAdapter.saveerror("error", "XmlQueston.cs", e.Message, e.StackTrace);
+                Adapter.ErrorAdapter.saveerror("error", "XmlQuestion.cs", e.Message, e.StackTrace);
                 return 0;
             }
         }
@@ -300,7 +300,7 @@ namespace AlroNex.Data
             }
             catch (Exception e)
             {
-                Adapter.ErrorAdapter.saveerror("error", "XmlQueston.cs", e.Message, e.StackTrace);
+                Adapter.ErrorAdapter.saveerror("error", "XmlQuestion.cs", e.Message, e.StackTrace);
             }
         }
 
@@ -343,7 +343,7 @@ namespace AlroNex.Data
             }
             catch (Exception e)
             {
-                Adapter.ErrorAdapter.saveerror("error", "XmlQueston.cs", e.Message, e.StackTrace);
+                Adapter.ErrorAdapter.saveerror("error", "XmlQuestion.cs", e.Message, e.StackTrace);
                 return 0;
             }
         }
@@ -383,7 +383,7 @@ namespace AlroNex.Data
             }
             catch (Exception e)
             {
-                Adapter.ErrorAdapter.saveerror("error", "XmlQueston.cs", e.Message, e.StackTrace);
+                Adapter.ErrorAdapter.saveerror("error", "XmlQuestion.cs", e.Message, e.StackTrace);
                 return 0;
             }
         }

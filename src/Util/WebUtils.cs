@@ -101,7 +101,7 @@ namespace AlroNex.Util
             }
             catch (Exception ex)
             {
-                ErrorAdapter.saveerror("error", "WebUtil.cs", ex.Message, ex.StackTrace);
+                ErrorAdapter.saveerror("error", "WebUtils.cs", ex.Message, ex.StackTrace);
             }
         }
         #region file help

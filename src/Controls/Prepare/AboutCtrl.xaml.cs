@@ -43,7 +43,7 @@ namespace AlroNex.Controls.Prepare
                         }
                         catch (Exception e)
                         {
-                            ErrorAdapter.saveerror("error", "ThisAddIn", e.Message, e.StackTrace);
+                            ErrorAdapter.saveerror("error", "AboutCtrl.xaml.cs", e.Message, e.StackTrace);
                         }
                         ImportButton.Content = "更新到最新版本";
                         ImportButton.IsEnabled = true;

@@ -54,7 +54,7 @@ namespace AlroNex.Controls.Teaching
             }
             catch (Exception e)
             {
-                ErrorAdapter.saveerror("error", "TeachingChatCtrl.xaml.cs", e.Message, e.StackTrace);
+                ErrorAdapter.saveerror("error", "TeachingChatUserDetail.xaml.cs", e.Message, e.StackTrace);
             }
         }
 
