@@ -24,8 +24,8 @@ namespace AlroNex.Controls.Prepare
         /// </summary>
         private SimpleQuestionWindow parentwindow;
         /// <summary>
-        /// The initializer keeps this non-null even if InitializeWithQuestion throws before line
-        /// 186 assigns the passed question.
+        /// The initializer keeps this non-null even if InitializeWithQuestion throws before it
+        /// assigns the passed question.
         /// </summary>
         private TeachingQuestion simpleQuestion = new TeachingQuestion();
         /// <summary>
